@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DONDESTROYONLOAD : MonoBehaviour
+{
+	void Awake()
+	{
+	    DontDestroyOnLoad( this.gameObject);
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class RGWAYPOINT : MonoBehaviour
+{
+	public enum RGWAYPOINT_TYPE
+	{
+		PATHPOINT = 0,
+		UPRAMP,
+		BALANCE,
+		PLATFORM,
+		DOWNRAMP,
+		HOOPTRICK,
+		TEETERSTART,
+		TEETERTRICK,
+		TEETEREND
+	}
+
+	public RGWAYPOINT_TYPE m_Type = RGWAYPOINT_TYPE.PATHPOINT;
+	public RGWAYPOINT m_Next = null;
+}

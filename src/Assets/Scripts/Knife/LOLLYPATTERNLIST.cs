@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class LOLLYPATTERNLIST 
+{
+    public LOLLIPOPPATTERN[] m_Patterns = new LOLLIPOPPATTERN[0];
+}

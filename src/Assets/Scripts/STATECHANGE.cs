@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class STATECHANGE : MonoBehaviour
+{
+	public FRONTENDCONTROLLER.MenuState		m_StateChange;
+}

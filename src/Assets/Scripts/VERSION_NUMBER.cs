@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class VERSION_NUMBER : MonoBehaviour
+{
+	void Start ()
+	{
+		GetComponent<TextMesh>().text = "v4.1";
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using GestureDetectCs;
+
+public class KEYBOARDTESTING : MonoBehaviour {
+
+	public GUIText	outputview;
+}
