@@ -21,31 +21,31 @@ public class ANDROID_GESTURETEST : MonoBehaviour
 	void Start () 
 	{
 	    GESTURES.SetupDetection( new int[] {
-	        (int)GESTURES.DETECTION_QUAD.TRIANGLE,
-	        (int)GESTURES.DETECTION_QUAD.SQUARE,
-	        (int)GESTURES.DETECTION_QUAD.SPIRAL,
-	        (int)GESTURES.DETECTION_QUAD.TABLE,
-	        (int)GESTURES.DETECTION_QUAD.U_TOP,
-	        (int)GESTURES.DETECTION_QUAD.Z_MIRROR,
-	        (int)GESTURES.DETECTION_SINGLE.STAR
+	        (int)TRICKGESTURE.TRIANGLE,
+	        (int)TRICKGESTURE.SQUARE,
+	        (int)TRICKGESTURE.SPIRAL,
+	        (int)TRICKGESTURE.TABLE,
+	        (int)TRICKGESTURE.U,
+	        (int)TRICKGESTURE.Z,
+	        (int)GESTUREDETECTORID.GESTURE_STAR
 	    });	
 	}
 	
 	void Update () 
 	{
-	     if( GESTURES.IsComplete( (int)GESTURES.DETECTION_QUAD.TRIANGLE))
+	     if( GESTURES.IsComplete( (int)TRICKGESTURE.TRIANGLE))
 	         TriCompleteCount++;
-	     if( GESTURES.IsComplete( (int)GESTURES.DETECTION_QUAD.SQUARE))
+	     if( GESTURES.IsComplete( (int)TRICKGESTURE.SQUARE))
 	         SqrCompleteCount++;
-	     if( GESTURES.IsComplete( (int)GESTURES.DETECTION_QUAD.SPIRAL))
+	     if( GESTURES.IsComplete( (int)TRICKGESTURE.SPIRAL))
 	         SpiCompleteCount++;
-	     if( GESTURES.IsComplete( (int)GESTURES.DETECTION_QUAD.TABLE))
+	     if( GESTURES.IsComplete( (int)TRICKGESTURE.TABLE))
 	         TabCompleteCount++;
-	     if( GESTURES.IsComplete( (int)GESTURES.DETECTION_QUAD.U_TOP))
+	     if( GESTURES.IsComplete( (int)TRICKGESTURE.U))
 	         UCompleteCount++;
-	     if( GESTURES.IsComplete( (int)GESTURES.DETECTION_QUAD.Z_MIRROR))
+	     if( GESTURES.IsComplete( (int)TRICKGESTURE.Z))
 	         ZCompleteCount++;
-	     if( GESTURES.IsComplete( (int)GESTURES.DETECTION_SINGLE.STAR))
+	     if( GESTURES.IsComplete( (int)GESTUREDETECTORID.GESTURE_STAR))
 	         StarCompleteCount++;
 	         
 	     TriScreenText.text = "Triangles: "+TriCompleteCount;

@@ -5,3 +5,7 @@ public class KEYBOARDTESTING : MonoBehaviour {
 
 	public GUIText	outputview;
 }
+
+namespace GestureDetectCs
+{
+}

@@ -16,6 +16,7 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 	public static GameObject sm_PopupMessagePrefab = null;
 	private const float TiltSmoothMin = 0.65f;
 	private const float TiltSmoothMax = 0.98f;
+	public const int MAX_ANIM_LAYERS = 2;
 	private const string MainMenuScene=@"s_NewFrontend_mobile";
 	private const string LoadingScreenScene=@"s_LoadingScreen_mobile";
 	public static bool m_bIAPSupported=false;
@@ -420,8 +421,10 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 			Destroy(gameObject);
 			return;
 		}
-        m_GameSetups = new GAMESETUP[(int)GAMETYPE._COUNT];
-        for( int i = 0; i < (int)GAMETYPE._COUNT; ++i ) {
+		if(GetComponent<AUDIOPLAYER>()==null)
+			gameObject.AddComponent<AUDIOPLAYER>();
+        m_GameSetups = new GAMESETUP[(int)GAMETYPE.GAME_NUMGAMES];
+        for( int i = 0; i < (int)GAMETYPE.GAME_NUMGAMES; ++i ) {
             m_GameSetups[i] = new GAMESETUP();
             m_GameSetups[i].FirstRun = true;
         }
@@ -439,7 +442,7 @@ public class PERSISTANTCONTROL : MonoBehaviour {
         m_SelectedDifficulty = DebugDefaultDifficulty;
         m_SelectedLevel = DebugDefaultLevel;
 		
-		for(GAMETYPE i=GAMETYPE.GAME_KNIFETHROW;(int)i<(int)GAMETYPE._COUNT;++i)
+		for(GAMETYPE i=GAMETYPE.GAME_KNIFETHROW;(int)i<(int)GAMETYPE.GAME_NUMGAMES;++i)
 		{
 			if(TYPELOOKUP.IsGameBundledFree(i))
 			{
@@ -652,7 +655,7 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 			bool responseReceived = m_LADatabase.GetMainProfile().PurchaseResponses.Contains(productID);
 			if(responseReceived==false) {
 				// GRANT TEMP PERMISSION TO PLAY GAMES
-				for(GAMETYPE gt=GAMETYPE.GAME_KNIFETHROW;(int)gt<(int)GAMETYPE._COUNT;++gt) {
+				for(GAMETYPE gt=GAMETYPE.GAME_KNIFETHROW;(int)gt<(int)GAMETYPE.GAME_NUMGAMES;++gt) {
 					if(!TYPELOOKUP.IsGameBundledFree(gt)) {
 						m_LADatabase.GetCurrentUnlockData().m_GamesUnlocked[gt].UnlockNow(true);
 						m_LADatabase.GetCurrentUnlockData().m_GamesUnlocked[gt].TempUnlock();
@@ -1580,7 +1583,7 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 			case -1: // horrible failure..
 				break;
 			case 0: // request asset versioning on a separate thread
-				if(ASSETVERSIONING.GetStatus()==ASSETVERSIONING.Status.NOTINITIALISED)
+				if(ASSETVERSIONING.GetStatus()==ASSETVERSIONING.STATUS.UNINITIALISED)
 				{
 					ASSETVERSIONING.Initialise();
 				}

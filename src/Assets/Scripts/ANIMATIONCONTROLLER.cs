@@ -4,6 +4,25 @@ using System.Collections.Generic;
 using System;
 
 [System.Serializable]
+public class INSPECTORSEQUENCE
+{
+    public INSPECTORSEQUENCEID ID;
+    public AnimationClip[] AnimSequence;
+}
+
+[System.Serializable]
+public class TRANSFORMANIMATIONCURVES
+{
+    public string AnimationName;
+    public AnimationCurve LocalPosition_x;
+    public AnimationCurve LocalPosition_z;
+    public AnimationCurve LocalRotation_x;
+    public AnimationCurve LocalRotation_y;
+    public AnimationCurve LocalRotation_z;
+    public AnimationCurve LocalRotation_w;
+}
+
+[System.Serializable]
 public class ANIMATIONCONTROLLER : MonoBehaviour
 {
     private  int iCopyCatEnable;

@@ -15,22 +15,22 @@ public class ASSETLOADER {
     {
         get
         {
-            if (ASSETVERSIONING.HasVersionInfoPITBULL())
-                return urlrootPITBULL;
+            if (ASSETVERSIONING.HasVersionInfoMELBEVIA())
+                return urlrootMELBEVIA;
             else
                 return urlrootNVIDIA;
         }
     }
 
     public static string urlrootNVIDIA { get { return "http://download.nvidia.com/tegrazone/payload/" + PERSISTANTCONTROL.GetUrlUserName() + "/" + PERSISTANTCONTROL.GetUrlSubFolder() + "/"; } }
-    public static string urlrootPITBULL { get { return "http://www.welnerel.co.uk/~" + PERSISTANTCONTROL.GetUrlUserName() + "/" + PERSISTANTCONTROL.GetUrlSubFolder() + "/"; } }
+    public static string urlrootMELBEVIA { get { return "http://www.welnerel.co.uk/~" + PERSISTANTCONTROL.GetUrlUserName() + "/" + PERSISTANTCONTROL.GetUrlSubFolder() + "/"; } }
     
 	/// <returns>0 = VERSION INFO NOT LOADED, 1 = NOT CACHED, 2 = PROGRESS REQ, 3 = DONE, 4 = ERROR</returns>
 	public int RequestGameScene(GAMETYPE gt) {
 		if(TYPELOOKUP.IsGameBundledFree(gt)) {
 			return 3;
 		}
-		if(gt<GAMETYPE.Characters) {
+		if(gt<GAMETYPE.GAME_NUMGAMES) {
 			if(SceneDownloads.ContainsKey(gt)) {
 				if(SceneDownloads[gt] == null || (SceneBundles.ContainsKey(gt) && SceneBundles[gt] == null)) {
 					if(DownloadPermissions.ContainsKey(gt)) {

@@ -526,10 +526,10 @@ public class PSPINMANAGER : MonoBehaviour {
     public float SpinAnimSpeed {
         set { 
             m_fSpinAnimSpeed = Mathf.Lerp(m_fSpinAnimSpeed,1+value*3,0.03f);
-            m_Performer.animation[m_Performer.PerformerAnimClips[(int)HandleType.Spin]].speed = m_fSpinAnimSpeed;
+            m_Performer.animation[m_Performer.PerformerAnimClips[(int)PERFORMER.ACTION.SPINPOLE]].speed = m_fSpinAnimSpeed;
 		    GameObject pole = GetPoleAt(m_Performer.PerformerPosition);
-		    if(pole!=null && m_Performer.PoleAnimClips[(int)HandleType.Spin]!="None")
-			    pole.animation[m_Performer.PoleAnimClips[(int)HandleType.Spin]].speed = m_fSpinAnimSpeed;
+		    if(pole!=null && m_Performer.PoleAnimClips[(int)PERFORMER.ACTION.SPINPOLE]!="None")
+			    pole.animation[m_Performer.PoleAnimClips[(int)PERFORMER.ACTION.SPINPOLE]].speed = m_fSpinAnimSpeed;
         }
     }
 
@@ -899,4 +899,8 @@ public class PLATESPINDETECTION
         }
         return velocity;
     }
+}
+
+namespace LogicAnim
+{
 }

@@ -556,7 +556,7 @@ public class HIGHDIVEMANAGER : MonoBehaviour
 			break;
 
 		case GESTURE.WATER_ENTRY:
-			bResult = GESTURES.IsComplete((int)GESTURES.GESTURE_ACTION.WATER_ENTRY);
+			bResult = GESTURES.IsComplete((int)JOHNDOESEQ.POSE_BOTHHIGH);
 			break;
 		}
 
@@ -609,12 +609,12 @@ public class HIGHDIVEMANAGER : MonoBehaviour
 			break;
 
 		case GESTURE.WATER_ENTRY:
-			GESTURES.SetupDetection(new int[] {(int)GESTURES.GESTURE_ACTION.WATER_ENTRY});
-			GESTURES.PurgeAction((int)GESTURES.GESTURE_ACTION.WATER_ENTRY);
-			JOHNDOECONTROLLER.AnimateIn((int)GESTURES.GESTURE_ACTION.WATER_ENTRY, false);
+			GESTURES.SetupDetection(new int[] {(int)JOHNDOESEQ.POSE_BOTHHIGH});
+			GESTURES.PurgeAction((int)JOHNDOESEQ.POSE_BOTHHIGH);
+			JOHNDOECONTROLLER.AnimateIn((int)JOHNDOESEQ.POSE_BOTHHIGH, false);
 			JOHNDOECONTROLLER.SetTimerColour(Color.white);
 			JOHNDOECONTROLLER.SetTimer(0);
-			m_fGestureDelay = JOHNDOECONTROLLER.GetSequenceLength((int)GESTURES.GESTURE_ACTION.WATER_ENTRY);
+			m_fGestureDelay = JOHNDOECONTROLLER.GetSequenceLength((int)JOHNDOESEQ.POSE_BOTHHIGH);
 			break;
 		}
 	

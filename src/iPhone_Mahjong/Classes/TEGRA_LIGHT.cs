@@ -60,7 +60,7 @@ public class TEGRA_LIGHT : MonoBehaviour {
     {
 		foreach(Light tLight in this.GetComponentsInChildren<Light>())
 		{
-			tLight.renderMode = ((int)PERSISTANTCONTROL.DeviceClass >= (int)PERSISTANTCONTROL.DEVICECLASS.DEVICECLASS_TEGRA2_FULL) ? LightRenderMode.ForcePixel : LightRenderMode.ForceVertex;
+			tLight.renderMode = ((int)PERSISTANTCONTROL.DeviceClass >= (int)DEVICECLASS.T20) ? LightRenderMode.ForcePixel : LightRenderMode.ForceVertex;
 		}
 		
 	}

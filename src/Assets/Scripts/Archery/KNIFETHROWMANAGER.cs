@@ -167,7 +167,7 @@ public class KNIFETHROWMANAGER : MonoBehaviour
 		m_iPatternNumber = (int)LevelLookUp[m_iLevel].m_LevelBoardMotion[(int)m_iDifficulty];
         m_fTimerSeconds = LevelLookUp[m_iLevel].m_LevelNumSeconds[(int)m_iDifficulty];
     
-        GESTURES.SetupDetection(new int[] { (int)GESTURES.GESTURETYPE.GESTURE_KNIFETHROW1 });
+        GESTURES.SetupDetection(new int[] { (int)ACTIONGESTURES.ACTION_KNIFETHROW });
 
         int NumBoards = LevelLookUp[m_iLevel].m_NumBoards;
         if (NumBoards <= 0)

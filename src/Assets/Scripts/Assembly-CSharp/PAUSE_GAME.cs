@@ -119,7 +119,7 @@ public class PAUSE_GAME : MonoBehaviour
 			sInstance.m_bEnabled = true;
 			sInstance.tDisabled = 0f;
 			sInstance.AnimCtrlPause.PlayNow_EmptyQueue(0, (int) PauseAnimID.IN);
-			sInstance.m_MenuItems[3].renderer.sharedMaterial = (PERSISTANTCONTROL.GetGame() == PERSISTANTCONTROL.GAME.SINGLE_PLAYER) ?
+			sInstance.m_MenuItems[3].renderer.sharedMaterial = PERSISTANTCONTROL.IsSinglePlayer() ?
 				sInstance.m_ActiveMaterial : sInstance.m_InactiveMaterial;
 		}
 	}

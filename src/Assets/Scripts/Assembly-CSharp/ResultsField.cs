@@ -36,7 +36,7 @@ class ResultsField
 
         ClearStars();
 
-        if (starRating == RATING.RATING_NOT_RATED)    //SHOW ? (? ? ?)
+        if (starRating == RATING.RATING_NOSTARS)    //SHOW ? (? ? ?)
         {
             Transform s1 = m_StarRoot.FindChild("Star_V1");
             Transform s2 = m_StarRoot.FindChild("Star_V2");

@@ -354,7 +354,7 @@ public class JUGGLINGMANAGER : MonoBehaviour
                 m_bAllowTimer = true;
                 if (m_LastAction != ACTION.THREE_BALL_LOOP)
                 {
-                    SetJohnsAction(TRICKGESTURE.TWO_HANDED_SWING);
+                    SetJohnsAction((TRICKGESTURE)JOHNDOESEQ.ACTION_JUGGLE);
                 }
 
                 if (m_bTrickMode)

@@ -59,8 +59,8 @@ public class TEGRA_SWITCH : UnityEngine.MonoBehaviour
 	
 	void Setup ()
 	{
-		bool bT20 = PERSISTANTCONTROL.DeviceClass <= DeviceClass.Dev_T20 ? m_bDestroy_LOD_Objects : false;
-		bool bT30 = PERSISTANTCONTROL.DeviceClass >= DeviceClass.Dev_T30 ? m_bDestroy_LOD_Objects : false;
+		bool bT20 = PERSISTANTCONTROL.DeviceClass <= DEVICECLASS.T20 ? m_bDestroy_LOD_Objects : false;
+		bool bT30 = PERSISTANTCONTROL.DeviceClass >= DEVICECLASS.T30 ? m_bDestroy_LOD_Objects : false;
 		
 		foreach( var objT20 in T20_Only )
 		{

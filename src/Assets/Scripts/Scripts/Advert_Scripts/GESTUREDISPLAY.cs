@@ -27,17 +27,17 @@ public class GESTUREDISPLAY : MonoBehaviour {
 		m_Animations = new Dictionary<int, ANIMATION_DETAILS>();
 		float fps = 30.0f;
 		float PlayBackSpeed = 1.0f;
-		m_Animations.Add((int)GESTUREDETECTORID.Axe_Cut, new ANIMATION_DETAILS("Gesture_Cross",PlayBackSpeed* 90.0f/fps));
+		m_Animations.Add((int)GESTUREDETECTORID.GESTURE_TABLE, new ANIMATION_DETAILS("Gesture_Cross",PlayBackSpeed* 90.0f/fps));
 
-		m_Animations.Add((int)GESTUREDETECTORID.Axe_Slash, new ANIMATION_DETAILS("Gesture_U",PlayBackSpeed* 90.0f/fps));
+		m_Animations.Add((int)GESTUREDETECTORID.GESTURE_U, new ANIMATION_DETAILS("Gesture_U",PlayBackSpeed* 90.0f/fps));
 
-		m_Animations.Add((int)GESTUREDETECTORID.Sword_Stab, new ANIMATION_DETAILS("Gesture_Square",PlayBackSpeed* 120.0f/fps));
+		m_Animations.Add((int)GESTUREDETECTORID.GESTURE_SQUARE, new ANIMATION_DETAILS("Gesture_Square",PlayBackSpeed* 120.0f/fps));
 
-		m_Animations.Add((int)GESTUREDETECTORID.Sword_Swipe, new ANIMATION_DETAILS("Gesture_Triangle",PlayBackSpeed* 99.0f/fps));
+		m_Animations.Add((int)GESTUREDETECTORID.GESTURE_TRIANGLE, new ANIMATION_DETAILS("Gesture_Triangle",PlayBackSpeed* 99.0f/fps));
 
-		m_Animations.Add((int)GESTUREDETECTORID.Sword_UpperCut, new ANIMATION_DETAILS("Gesture_Zed",PlayBackSpeed* 90.0f/fps));
+		m_Animations.Add((int)GESTUREDETECTORID.GESTURE_Z, new ANIMATION_DETAILS("Gesture_Zed",PlayBackSpeed* 90.0f/fps));
 
-		m_Animations.Add((int)GESTUREDETECTORID.Sword_360slash, new ANIMATION_DETAILS("Gesture_Spiral",PlayBackSpeed* 105.0f/fps));
+		m_Animations.Add((int)GESTUREDETECTORID.GESTURE_SPIRAL, new ANIMATION_DETAILS("Gesture_Spiral",PlayBackSpeed* 105.0f/fps));
 
 		m_AnimationFinished = true;
 	}
@@ -128,7 +128,7 @@ public class GESTUREDISPLAY : MonoBehaviour {
 					AnimationScript.AddCallback(m_Animations[request.ID].m_AnimName, m_Animations[request.ID].m_AnimCallbackTime, request.Callback);
 				}
 
-				GESTUREGUIDECONTROLLER.QueueGesture(request.ID - (int)GESTUREDETECTORID.NumActions - 1, AnimationScript.GetSequenceLength(request.ID)/AnimationScript.DefaultSpeed, new Color(1.0f, 1.0f, 1.0f, 0.35f));
+				GESTUREGUIDECONTROLLER.QueueGesture(request.ID - (int)GESTUREDETECTORID.GESTURE_NONE - 1, AnimationScript.GetSequenceLength(request.ID)/AnimationScript.DefaultSpeed, new Color(1.0f, 1.0f, 1.0f, 0.35f));
 				AnimationScript.PlayNow_EmptyQueue(0, request.ID);
 			}
 			else
@@ -158,7 +158,7 @@ public class GESTUREDISPLAY : MonoBehaviour {
 	}
 	private static void DisplayGesture(GESTUREDETECTORID GestureID, ANIMATIONCONTROLLER.CB_FUNC OnEndCurr = null, ON_END_ALL_ANIMATION OnEndAll = null)
 	{
-		if (GestureID > GESTUREDETECTORID.Sword_UpperCut)
+		if (GestureID > GESTUREDETECTORID.GESTURE_Z)
 		{
 			Debug.LogError("Gesture type not supported!");
 			return;

@@ -206,7 +206,7 @@ public class JUGGLINGMANAGER_TUTORIAL : MonoBehaviour
 
 		ACTION_SWITCH[] actionswitcharray = new ACTION_SWITCH[numtricks + 1];
 
-		actionswitcharray[0] = new ACTION_SWITCH(KeyCode.D, TRICKGESTURE.TG_DROPANDCOVER, false, ACTION.DROP_BALLS, true);
+		actionswitcharray[0] = new ACTION_SWITCH(KeyCode.D, (TRICKGESTURE)(-1), false, ACTION.DROP_BALLS, true);
 
 		for (int i = 1; i < numtricks + 1; i++)
 		{
@@ -404,7 +404,7 @@ public class JUGGLINGMANAGER_TUTORIAL : MonoBehaviour
 			m_bAllowTimer = true;
             if (m_LastAction != ACTION.THREE_BALL_LOOP)
             {
-				SetJohnsAction(TRICKGESTURE.TG_ONEHANDJUGGLE);
+				SetJohnsAction((TRICKGESTURE)JOHNDOESEQ.ACTION_JUGGLE);
             }
 
 			if (m_bTrickMode)

@@ -235,7 +235,7 @@ public class KNIFETHROWMANAGER_TUTORIAL : MonoBehaviour
 		m_result.ScorePerBonus = LevelsPrefab.GetComponent<KNIFETHROW_LEVELS>().PointsPerBonus;
 		m_result.ScorePerSecond = LevelsPrefab.GetComponent<KNIFETHROW_LEVELS>().PointsPerSecondRemain;
 		
-		GESTURES.SetupDetection((int[])( new int[] { (int)GESTURE.DOUBLE_TAP } ) );
+		GESTURES.SetupDetection((int[])( new int[] { (int)ACTIONGESTURES.ACTION_KNIFETHROW } ) );
 		
 		// local access
 		m_iLevel = 0;

@@ -132,7 +132,7 @@ public class MULTIPLAYERPROFILESELECTIONMENU : MonoBehaviour {
 
             if(prevState != null) {
                 if(m_CurrentDeleteState != null) {
-                    prevState.SetState(m_ProfileSelectedList[prevState.m_ProfileID] ? PROFILEMENUOBJECT.STATE.SELECTED : PROFILEMENUOBJECT.STATE.NOT_SELECTED);
+                    prevState.SetState(m_ProfileSelectedList[prevState.m_ProfileID] ? PROFILEMENUOBJECT.STATE.SELECTED : PROFILEMENUOBJECT.STATE.UNSELECTED);
 
                     if(prevState == m_CurrentDeleteState) {
                         m_CurrentDeleteState = null;
@@ -199,7 +199,7 @@ public class MULTIPLAYERPROFILESELECTIONMENU : MonoBehaviour {
                 }
 
                 
-                obj.SetState(m_ProfileSelectedList[obj.m_ProfileID] ? PROFILEMENUOBJECT.STATE.SELECTED : PROFILEMENUOBJECT.STATE.NOT_SELECTED);
+                obj.SetState(m_ProfileSelectedList[obj.m_ProfileID] ? PROFILEMENUOBJECT.STATE.SELECTED : PROFILEMENUOBJECT.STATE.UNSELECTED);
 
                 //check to see if we should have the accept button active
                 List<string> selectedProfs = new List<string>();
@@ -255,7 +255,7 @@ public class MULTIPLAYERPROFILESELECTIONMENU : MonoBehaviour {
             m_ProfileSelectedList[PERSISTANTCONTROL.GetMainProfileID()] = true;
         }
 
-        theprofile.GetComponent<PROFILEMENUOBJECT>().SetState(m_ProfileSelectedList[PERSISTANTCONTROL.GetMainProfileID()] ? PROFILEMENUOBJECT.STATE.SELECTED : PROFILEMENUOBJECT.STATE.NOT_SELECTED);
+        theprofile.GetComponent<PROFILEMENUOBJECT>().SetState(m_ProfileSelectedList[PERSISTANTCONTROL.GetMainProfileID()] ? PROFILEMENUOBJECT.STATE.SELECTED : PROFILEMENUOBJECT.STATE.UNSELECTED);
 
 
         m_ProfileObjList.Add(theprofile);
@@ -282,7 +282,7 @@ public class MULTIPLAYERPROFILESELECTIONMENU : MonoBehaviour {
                     m_ProfileSelectedList[LADATABASE.ProfileIteratorGetID()] = false;
                 }
 
-                theprofile.GetComponent<PROFILEMENUOBJECT>().SetState(m_ProfileSelectedList[LADATABASE.ProfileIteratorGetID()] ? PROFILEMENUOBJECT.STATE.SELECTED : PROFILEMENUOBJECT.STATE.NOT_SELECTED);
+                theprofile.GetComponent<PROFILEMENUOBJECT>().SetState(m_ProfileSelectedList[LADATABASE.ProfileIteratorGetID()] ? PROFILEMENUOBJECT.STATE.SELECTED : PROFILEMENUOBJECT.STATE.UNSELECTED);
 
                 try { 
                     m_ProfileObjList.Add(theprofile);

@@ -647,7 +647,7 @@ public class HIGHDIVEMANAGER_TUTORIAL : MonoBehaviour
             break;
 
             case GESTURE.WATER_ENTRY:
-                answer = GESTURES.IsComplete((int)GESTURE_INPUT.SINGLE_TOUCH_HOLD);
+                answer = GESTURES.IsComplete((int)JOHNDOESEQ.POSE_BOTHHIGH);
             break;
         }
         return answer;
@@ -669,12 +669,12 @@ public class HIGHDIVEMANAGER_TUTORIAL : MonoBehaviour
             break;
 
             case GESTURE.WATER_ENTRY:
-            GESTURES.SetupDetection(new int[] { (int)GESTURE_INPUT.SINGLE_TOUCH_HOLD });
-            GESTURES.PurgeAction((int)GESTURE_INPUT.SINGLE_TOUCH_HOLD);
-            JOHNDOECONTROLLER.AnimateIn((int)GESTURE_INPUT.SINGLE_TOUCH_HOLD);
+            GESTURES.SetupDetection(new int[] { (int)JOHNDOESEQ.POSE_BOTHHIGH });
+            GESTURES.PurgeAction((int)JOHNDOESEQ.POSE_BOTHHIGH);
+            JOHNDOECONTROLLER.AnimateIn((int)JOHNDOESEQ.POSE_BOTHHIGH);
             JOHNDOECONTROLLER.SetTimerColour(Color.white);
             JOHNDOECONTROLLER.SetTimer(0.0f);
-            m_fGestureDelay = JOHNDOECONTROLLER.GetSequenceLength((int)GESTURE_INPUT.SINGLE_TOUCH_HOLD);
+            m_fGestureDelay = JOHNDOECONTROLLER.GetSequenceLength((int)JOHNDOESEQ.POSE_BOTHHIGH);
             break;
         }
     }

@@ -1,0 +1,81 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		Boot();
+		Engine.Step();
+		string line;
+		while (!Engine.s_QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			Feed(line);
+			Engine.Step();
+		}
+		Engine.Quit();
+		return Engine.s_Errors.Count == 0 ? 0 : 1;
+	}
+
+	public static void Boot()
+	{
+		GameObject perCont = Engine.Prefab("PerContPref");
+		perCont.tag = "PersistantControl";
+		perCont.AddComponent<PERSISTANTCONTROL>();
+
+		GameObject details = Engine.Prefab("MobileDetails");
+		details.tag = "LevelDetails";
+		details.AddComponent<KNIFETHROW_LEVELS>();
+		details.AddComponent<CLOWNAROUND_LEVELS>();
+		details.AddComponent<PLATESPIN_LEVELS>();
+		details.AddComponent<HIGHDIVE_LEVELS>();
+		details.AddComponent<JUGGLING_LEVELS>();
+		details.AddComponent<TEETER_LEVELS>();
+		details.AddComponent<TRAPEZE_LEVELS>();
+		details.AddComponent<TIGERTRAINING_LEVELS>();
+		details.AddComponent<BLNMDLNG_LEVELS>();
+		details.AddComponent<ROLLINGGLOBE_LEVELS>();
+
+		GameObject billing = Engine.Prefab("InAppBillingPref");
+		billing.tag = "InAppBillingObject";
+		billing.AddComponent<RRInappBillingCallback>();
+
+		GameObject loader = new GameObject("PERCONTLOADER");
+		loader.active = false;
+		PERCONTLOADER boot = loader.AddComponent<PERCONTLOADER>();
+		boot.PerContPref = perCont;
+		boot.MobileDetails = details;
+		boot.InAppBillingPref = billing;
+		loader.active = true;
+	}
+
+	static void Feed(string line)
+	{
+		foreach (string part in line.Split(';'))
+		{
+			string[] w = part.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0) continue;
+			switch (w[0])
+			{
+			case "touch":
+				Input.s_Touches.Add(new Touch(int.Parse(w[1]), (TouchPhase)Enum.Parse(typeof(TouchPhase), w[2], true), new Vector2(F(w[3]), F(w[4]))));
+				break;
+			case "key":
+				Input.s_Keys.Add((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+				break;
+			case "tilt":
+				Input.acceleration = new Vector3(F(w[1]), F(w[2]), F(w[3]));
+				break;
+			case "text":
+				Input.s_InputString = part.Trim().Substring(5);
+				break;
+			}
+		}
+	}
+
+	static float F(string s)
+	{
+		return float.Parse(s, CultureInfo.InvariantCulture);
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class NEVEROPEN_UNLOCKER : UNLOCKER
+{
+	public override bool IsSatisfied()
+	{
+		return false;
+	}
+}

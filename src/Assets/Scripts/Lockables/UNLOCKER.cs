@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public abstract class UNLOCKER
+{
+	public abstract bool IsSatisfied();
+	public virtual bool IsSerialisable()
+	{
+		return true;
+	}
+}

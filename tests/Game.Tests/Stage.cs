@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class Stage : IDisposable
+{
+	protected readonly string m_DataPath = Path.Combine(Path.GetTempPath(), "bigtop-" + Guid.NewGuid().ToString("N"));
+
+	protected Stage()
+	{
+		Environment.SetEnvironmentVariable("BIGTOP_DATA", m_DataPath);
+		Environment.SetEnvironmentVariable("BIGTOP_WWW_ROOT", null);
+		Engine.Reset();
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		if (Directory.Exists(m_DataPath)) Directory.Delete(m_DataPath, true);
+	}
+
+	protected static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++) Engine.Step();
+	}
+
+	protected static void Touch(int id, TouchPhase phase, float x, float y)
+	{
+		Input.s_Touches.Add(new Touch(id, phase, new Vector2(x, y)));
+		Engine.Step();
+	}
+}
