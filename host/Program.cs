@@ -22,7 +22,7 @@ public static class Program
 	{
 		GameObject perCont = Engine.Prefab("PerContPref");
 		perCont.tag = "PersistantControl";
-		perCont.AddComponent<PERSISTANTCONTROL>();
+		perCont.AddComponent<PERSISTANTCONTROL>().m_PopupMessagePrefab = PopupPrefab();
 
 		GameObject details = Engine.Prefab("MobileDetails");
 		details.tag = "LevelDetails";
@@ -48,6 +48,42 @@ public static class Program
 		boot.MobileDetails = details;
 		boot.InAppBillingPref = billing;
 		loader.active = true;
+	}
+
+	static GameObject PopupPrefab()
+	{
+		GameObject root = Engine.Prefab("Pref_UnlockPopup");
+		GameObject popup = Part(root, "Achievement_Popup_Root");
+		Animation anim = popup.AddComponent<Animation>();
+		foreach (string clip in new string[] { "Achievements_Popup_in", "Achievements_Popup_out", "Achievements_Popup_Slide_in", "Achievements_Popup_Slide_out" })
+			anim.AddClip(new AnimationClip(clip, 0.5f));
+		popup.AddComponent<ANIMATIONWRAPPER>();
+		popup.AddComponent<UNLOCKPOPUP>();
+		string[] parts = { "Posters/Achievement_Poster_KnifeThrow", "Posters/Achievement_Poster_PlateSpinner", "Posters/Achievement_Poster_StuntHighDive",
+			"Posters/Achievement_Poster_Juggling", "Posters/Achievement_Poster_TeeterBoard", "Posters/Achievement_Poster_Trapeze",
+			"Posters/Achievement_Poster_ClowningAround", "Posters/Achievement_Poster_BalloonAnimals", "Posters/Achievement_Poster_TigerTraining",
+			"Posters/Achievement_Poster_RollingGlobe", "Stars/Achievement_Bronze", "Stars/Achievement_Silver", "Stars/Achievement_Gold",
+			"Text/Achievement_Text1", "Text/Achievement_Text2", "Achievement_Popup" };
+		foreach (string part in parts) Part(popup, part).AddComponent<Renderer>();
+		for (int i = 1; i < 11; ++i) Part(popup, "Levels/Achievement_Level" + i.ToString("00")).AddComponent<Renderer>();
+		popup.transform.FindChild("Text/Achievement_Text1").gameObject.AddComponent<TextMesh>();
+		popup.transform.FindChild("Text/Achievement_Text2").gameObject.AddComponent<TextMesh>();
+		return root;
+	}
+
+	static GameObject Part(GameObject parent, string path)
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = parent.transform.FindChild(name);
+			if (child == null)
+			{
+				child = Engine.Prefab(name).transform;
+				child.parent = parent.transform;
+			}
+			parent = child.gameObject;
+		}
+		return parent;
 	}
 
 	static void Feed(string line)

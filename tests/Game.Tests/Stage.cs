@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +22,14 @@ public abstract class Stage : IDisposable
 	{
 		Engine.Reset();
 		if (Directory.Exists(m_DataPath)) Directory.Delete(m_DataPath, true);
+	}
+
+	protected static void Boot()
+	{
+		foreach (FieldInfo f in typeof(OPENFAINTIDS).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+			if (f.GetValue(null) is IDictionary) ((IDictionary)f.GetValue(null)).Clear();
+		Program.Boot();
+		Engine.Step();
 	}
 
 	protected static void Frames(int n)
