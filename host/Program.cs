@@ -23,6 +23,8 @@ public static class Program
 		GameObject perCont = Engine.Prefab("PerContPref");
 		perCont.tag = "PersistantControl";
 		perCont.AddComponent<PERSISTANTCONTROL>().m_PopupMessagePrefab = PopupPrefab();
+		perCont.AddComponent<TOUCHINPUT>();
+		perCont.AddComponent<GESTURES>();
 
 		GameObject details = Engine.Prefab("MobileDetails");
 		details.tag = "LevelDetails";

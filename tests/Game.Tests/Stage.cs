@@ -26,8 +26,9 @@ public abstract class Stage : IDisposable
 
 	protected static void Boot()
 	{
-		foreach (FieldInfo f in typeof(OPENFAINTIDS).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-			if (f.GetValue(null) is IDictionary) ((IDictionary)f.GetValue(null)).Clear();
+		foreach (System.Type t in new System.Type[] { typeof(OPENFAINTIDS), typeof(GESTURES) })
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+				if (f.GetValue(null) is IDictionary) ((IDictionary)f.GetValue(null)).Clear();
 		Program.Boot();
 		Engine.Step();
 	}
