@@ -43,3 +43,54 @@ public class InputTests : Stage
 		}
 	}
 }
+
+public class GestureTests : Stage
+{
+	static void Draw(params Vector2[] corners)
+	{
+		Touch(7, TouchPhase.Began, corners[0].x, corners[0].y);
+		for (int c = 1; c < corners.Length; c++)
+			for (int i = 1; i <= 10; i++)
+			{
+				Vector2 p = corners[c - 1] + (corners[c] - corners[c - 1]) * (i / 10f);
+				Touch(7, TouchPhase.Moved, p.x, p.y);
+			}
+		Vector2 end = corners[corners.Length - 1];
+		Touch(7, TouchPhase.Ended, end.x, end.y);
+		Frames(1);
+	}
+
+	static Vector2[] Spiral()
+	{
+		List<Vector2> points = new List<Vector2>();
+		for (int i = 0; i <= 16; i++)
+		{
+			float a = i * Mathf.PI / 6f;
+			float r = 20f + i * 12f;
+			points.Add(new Vector2(400f + r * Mathf.Sin(a), 240f + r * Mathf.Cos(a)));
+		}
+		return points.ToArray();
+	}
+
+	[Fact]
+	public void ShapesDrawnAsTouchesAreRecognisedAndAScribbleIsNot()
+	{
+		Boot();
+		GESTURES.SetupDetection((int)TRICKGESTURE.TRIANGLE);
+		Draw(new Vector2(400, 380), new Vector2(300, 207), new Vector2(500, 207), new Vector2(400, 380));
+		Assert.True(GESTURES.IsComplete((int)TRICKGESTURE.TRIANGLE));
+
+		GESTURES.SetupDetection((int)TRICKGESTURE.SQUARE);
+		Draw(new Vector2(300, 350), new Vector2(500, 350), new Vector2(500, 150), new Vector2(300, 150), new Vector2(300, 350));
+		Assert.True(GESTURES.IsComplete((int)TRICKGESTURE.SQUARE));
+
+		GESTURES.SetupDetection((int)TRICKGESTURE.SPIRAL);
+		Draw(Spiral());
+		Assert.True(GESTURES.IsComplete((int)TRICKGESTURE.SPIRAL));
+
+		GESTURES.SetupDetection((int)TRICKGESTURE.TRIANGLE);
+		Draw(new Vector2(200, 200), new Vector2(400, 380), new Vector2(420, 150), new Vector2(600, 360));
+		Assert.False(GESTURES.IsComplete((int)TRICKGESTURE.TRIANGLE));
+		Assert.Empty(Engine.s_Errors);
+	}
+}
