@@ -25,6 +25,9 @@ public static class Program
 		perCont.AddComponent<PERSISTANTCONTROL>().m_PopupMessagePrefab = PopupPrefab();
 		perCont.AddComponent<TOUCHINPUT>();
 		perCont.AddComponent<GESTURES>();
+		perCont.AddComponent<LOADINGSCREEN>().m_ScreenWipePref = ScreenWipePrefab();
+		perCont.AddComponent<POPUPMESSAGE>();
+		perCont.AddComponent<GAMEMESSAGE>();
 
 		GameObject details = Engine.Prefab("MobileDetails");
 		details.tag = "LevelDetails";
@@ -70,6 +73,20 @@ public static class Program
 		for (int i = 1; i < 11; ++i) Part(popup, "Levels/Achievement_Level" + i.ToString("00")).AddComponent<Renderer>();
 		popup.transform.FindChild("Text/Achievement_Text1").gameObject.AddComponent<TextMesh>();
 		popup.transform.FindChild("Text/Achievement_Text2").gameObject.AddComponent<TextMesh>();
+		return root;
+	}
+
+	static GameObject ScreenWipePrefab()
+	{
+		GameObject root = Engine.Prefab("Pref_ScreenWipe");
+		GameObject wipe = Part(root, "GUI_ScreenWipe");
+		Animation anim = wipe.AddComponent<Animation>();
+		anim.AddClip(new AnimationClip("Screen_to_Black", 40f / 30f));
+		anim.AddClip(new AnimationClip("Reveal_Screen", 20f / 30f));
+		wipe.AddComponent<ANIMATIONCONTROLLER>().m_bAnimateIgnoringTimescale = true;
+		foreach (string part in new string[] { "GUI_OpenFeint_logo", "GUI_MarketPlace_logo", "GUI_VideoPlay_logo", "GUI_LoadingText" })
+			Part(wipe, "GUI_wipe_Block02/" + part).AddComponent<Renderer>();
+		wipe.transform.FindChild("GUI_wipe_Block02/GUI_LoadingText").gameObject.AddComponent<TextMesh>();
 		return root;
 	}
 

@@ -10,7 +10,7 @@ public static class BillingCONST
 
 public static class RRInappBillingPluginKit
 {
-	static List<string> s_Purchased = new List<string>();
+	internal static List<string> s_Purchased = new List<string>();
 
 	internal static void SetPurchasedForTest(string productId)
 	{

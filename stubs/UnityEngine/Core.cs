@@ -294,7 +294,7 @@ namespace UnityEngine
 		Vector3 m_LocalScale = Vector3.one;
 
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
+		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = Quaternion.Normalized(value); } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
@@ -307,7 +307,7 @@ namespace UnityEngine
 		public Quaternion rotation
 		{
 			get { return m_Parent != null ? m_Parent.rotation * m_LocalRotation : m_LocalRotation; }
-			set { m_LocalRotation = m_Parent != null ? Quaternion.Inverse(m_Parent.rotation) * value : value; }
+			set { m_LocalRotation = m_Parent != null ? Quaternion.Inverse(m_Parent.rotation) * Quaternion.Normalized(value) : Quaternion.Normalized(value); }
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }

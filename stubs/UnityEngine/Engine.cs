@@ -27,7 +27,11 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (GameObject go in s_Objects) go.m_Destroyed = true;
+			foreach (GameObject go in s_Objects)
+			{
+				go.m_Destroyed = true;
+				foreach (Component c in go.m_Components) c.m_Destroyed = true;
+			}
 			s_Objects.Clear();
 			s_DestroyQueue.Clear();
 			s_Errors.Clear();
@@ -38,6 +42,7 @@ namespace UnityEngine
 			Input.Clear();
 			Input.acceleration = Vector3.zero;
 			Random.InitState(0);
+			RRInappBillingPluginKit.s_Purchased.Clear();
 		}
 
 		static MethodInfo Find(Type type, string method)
@@ -129,13 +134,20 @@ namespace UnityEngine
 		{
 			Time.Advance();
 			List<Behaviour> live = Behaviours();
-			foreach (Behaviour b in live)
+			bool starting = true;
+			while (starting)
 			{
-				if (b.m_Started || !Runs(b)) continue;
-				b.m_Started = true;
-				Send(b, "Start");
+				starting = false;
+				foreach (Behaviour b in live)
+				{
+					if (b.m_Started || !Runs(b)) continue;
+					b.m_Started = true;
+					starting = true;
+					Send(b, "Start");
+				}
+				if (starting) live = Behaviours();
 			}
-			Each(live, "FixedUpdate");
+			for (int n = Time.FixedSteps(); n > 0; n--) Each(live, "FixedUpdate");
 			Each(live, "Update");
 			foreach (Behaviour b in live)
 			{

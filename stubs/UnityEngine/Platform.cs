@@ -12,6 +12,7 @@ namespace UnityEngine
 		static float s_Real;
 		static float s_TimeScale = 1f;
 		static float s_FixedDeltaTime = 0.02f;
+		static float s_FixedTime;
 
 		public static float deltaTime { get { return Step * s_TimeScale; } }
 		public static float time { get { return s_Time; } }
@@ -25,10 +26,22 @@ namespace UnityEngine
 			s_Real += Step;
 		}
 
+		internal static int FixedSteps()
+		{
+			int n = 0;
+			while (s_FixedTime + s_FixedDeltaTime <= s_Time + 0.0001f)
+			{
+				s_FixedTime += s_FixedDeltaTime;
+				n++;
+			}
+			return n;
+		}
+
 		internal static void Reset()
 		{
 			s_Time = 0f;
 			s_Real = 0f;
+			s_FixedTime = 0f;
 			s_TimeScale = 1f;
 			s_FixedDeltaTime = 0.02f;
 		}

@@ -58,7 +58,7 @@ namespace UnityEngine
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		}
 
-		private static Quaternion Normalized(Quaternion q)
+		internal static Quaternion Normalized(Quaternion q)
 		{
 			float mag = Mathf.Sqrt(Dot(q, q));
 			if (mag < 1E-05f)

@@ -399,7 +399,7 @@ public static class ASSETVERSIONING //class that is able to check a WWW server c
 						
                         PERSISTANTCONTROL.AndroidDebugLog("Got version file from: "+m_VersionDownloader.url);
 
-						m_bHasVersioningInfoMELBEVIA = m_VersionDownloader.url.ToLower().Contains("www.assets-mirror.example");
+						m_bHasVersioningInfoMELBEVIA = m_VersionDownloader.url.ToLower().Contains("www.welnerel.co.uk");
 
                         if (!m_bServerIsChosen)
                         {
