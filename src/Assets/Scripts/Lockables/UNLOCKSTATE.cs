@@ -45,7 +45,7 @@ public class UNLOCKSTATE
 	}
 	public void Read( BinaryReader br)
 	{
-		br.ReadBoolean();
+		m_bUnlocked = br.ReadBoolean();
 		TimeStamp = new DateTime( br.ReadInt64());
 	}
 	public void Write( BinaryWriter bw)

@@ -25,7 +25,7 @@ public class EXTRASMENU : MAINMENU
 			m_MenuItems[1].renderer.material = m_InactiveMaterial;
 			m_MenuItems[2].renderer.material = m_InactiveMaterial;
         }
-		m_MenuItems[2].renderer.material = m_ActiveMaterial;
+		m_MenuItems[3].renderer.material = m_ActiveMaterial;
     }
 
     protected override void SetDefaultNextState()
