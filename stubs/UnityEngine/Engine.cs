@@ -27,6 +27,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			foreach (GameObject go in s_Objects.ToArray())
+				if (go.transform.m_Parent == null) Destroy(go, true);
 			foreach (GameObject go in s_Objects)
 			{
 				go.m_Destroyed = true;
