@@ -28,6 +28,10 @@ public static class Program
 		perCont.AddComponent<LOADINGSCREEN>().m_ScreenWipePref = ScreenWipePrefab();
 		perCont.AddComponent<POPUPMESSAGE>();
 		perCont.AddComponent<GAMEMESSAGE>();
+		TOUCHVISUALISER visuals = perCont.AddComponent<TOUCHVISUALISER>();
+		visuals.TapPFXPrefab = Engine.Prefab("TapPFX");
+		visuals.DragPFXPrefab = Engine.Prefab("DragPFX");
+		visuals.HoldPFXPrefab = Engine.Prefab("HoldPFX");
 
 		GameObject details = Engine.Prefab("MobileDetails");
 		details.tag = "LevelDetails";

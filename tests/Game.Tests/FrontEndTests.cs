@@ -548,7 +548,7 @@ public class FrontEndTests : Stage
 	}
 
 	[Fact]
-	public void PauseMenuMainMenuCancelsTheGameBackToTheFrontEnd()
+	public void PauseMenuCalibratesTiltAndItsMainMenuCancelsTheGameBackToTheFrontEnd()
 	{
 		Profile();
 		PERSISTANTCONTROL.LoadGameStartScene();
@@ -559,6 +559,14 @@ public class FrontEndTests : Stage
 		Input.s_Keys.Add(KeyCode.P);
 		Frames(2);
 		Assert.Equal(0f, Time.timeScale);
+		Tap("title_main_Calibrate");
+		Input.acceleration = new Vector3(0.3f, -0.2f, -0.9f);
+		Frames(30);
+		Tap("Calibrate");
+		Assert.Equal(PERSISTANTCONTROL.AccelerometerFiltered, PERSISTANTCONTROL.TiltCalibration);
+		Assert.True(PERSISTANTCONTROL.TiltCalibration.x > 0.25f);
+		Tap("Done");
+		Frames(20);
 		Tap("title_main_MainMenu");
 		Assert.True(LOADINGSCREEN.IsLoading);
 		ThroughLoadingScene("s_NewFrontend_mobile");

@@ -76,6 +76,7 @@ public class GestureTests : Stage
 	public void ShapesDrawnAsTouchesAreRecognisedAndAScribbleIsNot()
 	{
 		Boot();
+		new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
 		GESTURES.SetupDetection((int)TRICKGESTURE.TRIANGLE);
 		Draw(new Vector2(400, 380), new Vector2(300, 207), new Vector2(500, 207), new Vector2(400, 380));
 		Assert.True(GESTURES.IsComplete((int)TRICKGESTURE.TRIANGLE));
