@@ -6,6 +6,7 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
+		new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
 		Boot();
 		Engine.Step();
 		string line;
