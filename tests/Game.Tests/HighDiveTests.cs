@@ -32,16 +32,16 @@ public class HighDiveTests : Stage
 	{
 		StartLevel(10000);
 		GameObject helper = new GameObject("Prefab_tut_Helper");
-		GameObject text = Child(helper, "Text");
+		GameObject text = Part(helper, "Text", null);
 		foreach (string line in new string[] { "Line1", "Line2" })
 		{
-			GameObject mesh = Child(text, line);
+			GameObject mesh = Part(text, line, null);
 			mesh.AddComponent<TextMesh>();
 			mesh.AddComponent<Renderer>();
 		}
 		text.AddComponent<TEXT_FADE>();
-		Child(helper, "Prefab_tut_Pointer").AddComponent<FADEOBJECT>();
-		Child(helper, "Prefab_tut_Pointer_Down").AddComponent<FADEOBJECT>();
+		Part(helper, "Prefab_tut_Pointer", null).AddComponent<FADEOBJECT>();
+		Part(helper, "Prefab_tut_Pointer_Down", null).AddComponent<FADEOBJECT>();
 		helper.AddComponent<TUTORIAL_HELPER>();
 		Frames(250);
 		TextMesh[] lines = helper.GetComponentsInChildren<TextMesh>();
@@ -80,14 +80,14 @@ public class HighDiveTests : Stage
 		GameObject guiCamera = new GameObject("GUICamera");
 		guiCamera.tag = "GUICamera";
 		guiCamera.AddComponent<Camera>();
-		Clips(Child(new GameObject("DiveCharacterDummy"), "Diver"), "Idle Stance", "Dive - initial jump", "Dive - main jump", "Dive - arc to apex", "Dive - Fall to camera cut", "Dive Water Entry");
-		Clips(Child(new GameObject("FallCharacterDummy"), "Diver"), "Dive - Idle Stance", "trick - forward sumersaut", "Fall - panic", "Dive Water Entry", "Water Entry Idle");
+		Clips(Part(new GameObject("DiveCharacterDummy"), "Diver", null), "Idle Stance", "Dive - initial jump", "Dive - main jump", "Dive - arc to apex", "Dive - Fall to camera cut", "Dive Water Entry");
+		Clips(Part(new GameObject("FallCharacterDummy"), "Diver", null), "Dive - Idle Stance", "trick - forward sumersaut", "Fall - panic", "Dive Water Entry", "Water Entry Idle");
 		Clips(new GameObject("StuntHighDive_Board-Top"), "Spring - initial jump", "Spring - main jump", "Spring - arc").gameObject.AddComponent<ANIMATIONCONTROLLER>();
 		Clips(new GameObject("StuntHighDive_Pool"), "Impact_Bounce");
 		foreach (string name in new string[] { "Main Camera_Up - close", "Main Camera - Scroll", "Main Camera - Floor" })
 			new GameObject(name).tag = "MainCamera";
 		SCROLLCAMERA scroll = GameObject.Find("Main Camera - Scroll").AddComponent<SCROLLCAMERA>();
-		scroll.m_Dummy = Child(scroll.gameObject, "Dummy");
+		scroll.m_Dummy = Part(scroll.gameObject, "Dummy", null);
 		foreach (string name in new string[] { "DiveScoreDummy", "ScrollScoreDummy", "ScrollBonusDummy", "SPLASH_BEGIN", "SPLASH_END", "FallIdlePosition",
 			"WaterEntryPosition", "Main Area", "DiveOnly", "SplashOnly", "_LightMappingSplash", "_LightMappingDive", "Scroll Area" })
 			new GameObject(name);
@@ -131,18 +131,11 @@ public class HighDiveTests : Stage
 		GameObject hud = new GameObject(name);
 		foreach (string part in parts)
 		{
-			GameObject go = Child(hud, part);
+			GameObject go = Part(hud, part, null);
 			go.AddComponent<Renderer>().sharedMaterial = new Material();
 			go.AddComponent<Animation>();
 		}
 		return hud;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
 	}
 
 	static int TapOnGauge(Func<bool> going)

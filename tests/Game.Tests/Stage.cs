@@ -33,6 +33,22 @@ public abstract class Stage : IDisposable
 		Engine.Step();
 	}
 
+	protected static GameObject Part(GameObject parent, string path, string tag)
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = parent.transform.FindChild(name);
+			if (child == null)
+			{
+				child = (parent.IsLive() ? new GameObject(name) : Engine.Prefab(name)).transform;
+				child.parent = parent.transform;
+			}
+			parent = child.gameObject;
+		}
+		if (tag != null) parent.tag = tag;
+		return parent;
+	}
+
 	protected static void Frames(int n)
 	{
 		for (int i = 0; i < n; i++) Engine.Step();

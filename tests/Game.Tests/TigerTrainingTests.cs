@@ -5,22 +5,6 @@ public class TigerTrainingTests : Stage
 {
 	GameObject m_Scene;
 
-	static GameObject Part(GameObject parent, string path, string tag)
-	{
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = parent.transform.FindChild(name);
-			if (child == null)
-			{
-				child = (parent.IsLive() ? new GameObject(name) : Engine.Prefab(name)).transform;
-				child.parent = parent.transform;
-			}
-			parent = child.gameObject;
-		}
-		if (tag != null) parent.tag = tag;
-		return parent;
-	}
-
 	static void Controlled(GameObject go, params string[] clips)
 	{
 		Animation anim = go.AddComponent<Animation>();
