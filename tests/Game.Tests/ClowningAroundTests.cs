@@ -152,26 +152,19 @@ public class ClowningAroundTests : Stage
 	public void TheTutorialMovesOnToTheClownsAfterFourPiesThrownWhenItAsks()
 	{
 		Play(10000);
-		GameObject helper = Part(m_Scene, "Prefab_tut_Helper", null);
-		GameObject text = Part(helper, "Text", null);
-		Part(text, "Text1", null).AddComponent<TextMesh>().gameObject.AddComponent<Renderer>();
-		Part(text, "Text2", null).AddComponent<TextMesh>().gameObject.AddComponent<Renderer>();
-		text.AddComponent<TEXT_FADE>();
-		Part(helper, "Prefab_tut_Pointer", null).AddComponent<FADEOBJECT>();
-		Part(helper, "Prefab_tut_Pointer_Down", null).AddComponent<FADEOBJECT>();
-		helper.AddComponent<TUTORIAL_HELPER>();
+		TextMesh[] lines = TutorialHelper(Part(m_Scene, "Prefab_tut_Helper", null));
 		try
 		{
 			Frames(2);
 			Swipe(100, 300);
 			Frames(240);
-			Assert.Equal("Swipe up to throw a pie", text.transform.FindChild("Text1").GetComponent<TextMesh>().text);
+			Assert.Equal("Swipe up to throw a pie", lines[0].text);
 			for (int i = 0; i < 3; i++) Swipe(100, 300);
 			Frames(2);
 			Assert.Null(GameObject.Find("ClownWalker(Clone)"));
 			Swipe(100, 300);
 			Frames(2);
-			Assert.Equal("Try and hit the clowns", text.transform.FindChild("Text2").GetComponent<TextMesh>().text);
+			Assert.Equal("Try and hit the clowns", lines[1].text);
 			Assert.Equal(CA_TARGET.STARTPOS.LEFT_LAYER1, GameObject.Find("ClownWalker(Clone)").GetComponent<CLOWNTARGET>().StartPos);
 			Assert.Empty(Engine.s_Errors);
 		}

@@ -31,20 +31,8 @@ public class HighDiveTests : Stage
 	public void TutorialMovesOnAfterTheTapsItAsksFor()
 	{
 		StartLevel(10000);
-		GameObject helper = new GameObject("Prefab_tut_Helper");
-		GameObject text = Part(helper, "Text", null);
-		foreach (string line in new string[] { "Line1", "Line2" })
-		{
-			GameObject mesh = Part(text, line, null);
-			mesh.AddComponent<TextMesh>();
-			mesh.AddComponent<Renderer>();
-		}
-		text.AddComponent<TEXT_FADE>();
-		Part(helper, "Prefab_tut_Pointer", null).AddComponent<FADEOBJECT>();
-		Part(helper, "Prefab_tut_Pointer_Down", null).AddComponent<FADEOBJECT>();
-		helper.AddComponent<TUTORIAL_HELPER>();
+		TextMesh[] lines = TutorialHelper(new GameObject("Prefab_tut_Helper"));
 		Frames(250);
-		TextMesh[] lines = helper.GetComponentsInChildren<TextMesh>();
 		Assert.Equal("Tap the Screen when the Marker\nis in the red area", lines[0].text);
 		Assert.Equal(9, TapOnGauge(delegate { return lines[1].text != "This builds up the power bar"; }));
 		Assert.Empty(Engine.s_Errors);

@@ -53,12 +53,7 @@ public class JugglingTests : Stage
 	public void TutorialMovesOnFromTappingOnceNineStarsAreHit()
 	{
 		Begin(10000);
-		GameObject helper = new GameObject("Prefab_tut_Helper_JG");
-		helper.AddComponent<TUTORIAL_HELPER>();
-		GameObject text = Child(helper, "Text", typeof(TEXT_FADE));
-		Child(text, "Line1", typeof(TextMesh), typeof(Renderer));
-		Child(text, "Line2", typeof(TextMesh), typeof(Renderer));
-		foreach (string part in new string[] { "Prefab_tut_Tap", "Prefab_tut_Pointer", "Prefab_tut_Pointer_Down" }) Child(helper, part, typeof(FADEOBJECT));
+		TextMesh[] text = TutorialHelper(new GameObject("Prefab_tut_Helper_JG"));
 		try
 		{
 			for (int frame = 0; frame < 400 && !Shows(text, "Tap on the spinning stars"); frame++) Frames(1);
@@ -172,10 +167,9 @@ public class JugglingTests : Stage
 		return root;
 	}
 
-	static bool Shows(GameObject text, string line)
+	static bool Shows(TextMesh[] text, string line)
 	{
-		foreach (TextMesh mesh in text.GetComponentsInChildren<TextMesh>()) if (mesh.text == line) return true;
-		return false;
+		return text[0].text == line || text[1].text == line;
 	}
 
 	Vector2 NextTarget()

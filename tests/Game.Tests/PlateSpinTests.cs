@@ -147,27 +147,7 @@ public class PlateSpinTests : Stage
 	public void TutorialAtLevel10000MovesOnWhenTheStackItPointsAtIsTapped()
 	{
 		Scene(10000, PLATESTACKPOS.BOTHSIDES, 2, 60);
-		GameObject helper = new GameObject("Prefab_tut_Helper");
-		helper.AddComponent<TUTORIAL_HELPER>();
-		GameObject text = new GameObject("Text");
-		text.transform.parent = helper.transform;
-		text.AddComponent<TEXT_FADE>();
-		foreach (string name in new string[] { "Line0", "Line1", "Prefab_tut_Tap", "Prefab_tut_Tilt", "Prefab_tut_Swipe", "Prefab_tut_Pointer", "Prefab_tut_Gesture", "Prefab_tut_Pointer_Down", "Prefab_tut_Swipe_Down" })
-		{
-			GameObject part = new GameObject(name);
-			part.transform.parent = name.StartsWith("Line") ? text.transform : helper.transform;
-			part.AddComponent<Renderer>();
-			if (name.StartsWith("Line"))
-			{
-				part.AddComponent<TextMesh>();
-			}
-			else
-			{
-				part.AddComponent<Animation>();
-				part.AddComponent<FADEOBJECT>();
-			}
-		}
-		TextMesh[] lines = text.GetComponentsInChildren<TextMesh>();
+		TextMesh[] lines = TutorialHelper(new GameObject("Prefab_tut_Helper"));
 		try
 		{
 			Frames(300);

@@ -49,6 +49,27 @@ public abstract class Stage : IDisposable
 		return parent;
 	}
 
+	protected static TextMesh[] TutorialHelper(GameObject helper)
+	{
+		GameObject text = Part(helper, "Text", null);
+		foreach (string line in new string[] { "Line1", "Line2" })
+		{
+			GameObject mesh = Part(text, line, null);
+			mesh.AddComponent<TextMesh>();
+			mesh.AddComponent<Renderer>();
+		}
+		text.AddComponent<TEXT_FADE>();
+		foreach (string part in new string[] { "Prefab_tut_Tap", "Prefab_tut_Tilt", "Prefab_tut_Swipe", "Prefab_tut_Pointer", "Prefab_tut_Gesture", "Prefab_tut_Pointer_Down", "Prefab_tut_Swipe_Down" })
+		{
+			GameObject go = Part(helper, part, null);
+			go.AddComponent<Renderer>();
+			go.AddComponent<Animation>();
+			go.AddComponent<FADEOBJECT>();
+		}
+		helper.AddComponent<TUTORIAL_HELPER>();
+		return text.GetComponentsInChildren<TextMesh>();
+	}
+
 	protected static void Frames(int n)
 	{
 		for (int i = 0; i < n; i++) Engine.Step();

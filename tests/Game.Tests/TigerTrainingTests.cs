@@ -161,30 +161,21 @@ public class TigerTrainingTests : Stage
 	public void TheTutorialMovesOnToTheSecondTigerOnceTheFirstIsFedWhereItPoints()
 	{
 		Play(10000);
-		GameObject helper = Part(m_Scene, "Prefab_tut_Helper", null);
-		GameObject text = Part(helper, "Text", null);
-		TextMesh text1 = Part(text, "Text1", null).AddComponent<TextMesh>();
-		text1.gameObject.AddComponent<Renderer>();
-		TextMesh text2 = Part(text, "Text2", null).AddComponent<TextMesh>();
-		text2.gameObject.AddComponent<Renderer>();
-		text.AddComponent<TEXT_FADE>();
-		Part(helper, "Prefab_tut_Pointer", null).AddComponent<FADEOBJECT>();
-		Part(helper, "Prefab_tut_Pointer_Down", null).AddComponent<FADEOBJECT>();
-		helper.AddComponent<TUTORIAL_HELPER>();
+		TextMesh[] lines = TutorialHelper(Part(m_Scene, "Prefab_tut_Helper", null));
 		try
 		{
 			Frames(2);
 			GameObject[] podiums = GameObject.FindGameObjectsWithTag("Podium");
 			SwipeUp(PodiumX(podiums[0]));
 			Frames(240);
-			Assert.Equal("Swipe up on the podium to\nthrow a steak", text1.text);
+			Assert.Equal("Swipe up on the podium to\nthrow a steak", lines[0].text);
 			SwipeUp(PodiumX(podiums[1]));
 			Frames(100);
-			Assert.Equal("You can PRESS MENU to pause,\nrestart, or exit a game.", text2.text);
+			Assert.Equal("You can PRESS MENU to pause,\nrestart, or exit a game.", lines[1].text);
 
 			SwipeUp(PodiumX(podiums[0]));
 			Frames(300);
-			Assert.Equal("More fed Tigers means more points", text1.text);
+			Assert.Equal("More fed Tigers means more points", lines[0].text);
 			Assert.True(podiums[0].GetComponent<PODIUM>().HasTigerOn());
 			Assert.False(podiums[1].GetComponent<PODIUM>().HasTigerOn());
 			Assert.Empty(Engine.s_Errors);
