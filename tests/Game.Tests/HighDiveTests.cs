@@ -14,10 +14,10 @@ public class HighDiveTests : Stage
 		int good = TapOnGauge(delegate { return game.m_iState == HIGHDIVEMANAGER.HDSTATE.BOARD; });
 		int jump = Mathf.CeilToInt(100 * ((float)good / (float)(good + 1)));
 		for (int i = 0; i < 300 && game.m_iState != HIGHDIVEMANAGER.HDSTATE.FALL_LOOP; i++) Frames(1);
-		Draw(3, 300, 350, 450, 350, 450, 200, 300, 200, 300, 350);
+		Draw(new Vector2(300, 350), new Vector2(450, 350), new Vector2(450, 200), new Vector2(300, 200), new Vector2(300, 350));
 		int bonus = Mathf.CeilToInt(40 * 0.2f * (1.0f - Mathf.Clamp01((99.0f / 30.0f) / Time.time)));
 		Frames(135);
-		Draw(4, 400, 380, 280, 260, 520, 260, 400, 380);
+		Draw(new Vector2(400, 380), new Vector2(280, 260), new Vector2(520, 260), new Vector2(400, 380));
 		Frames(200);
 
 		GAMERESULT last = LADATABASE.AllocGameResult(GAMETYPE.GAME_HIGHDIVE);
@@ -146,14 +146,5 @@ public class HighDiveTests : Stage
 	{
 		Touch(id, TouchPhase.Began, 400, 240);
 		Touch(id, TouchPhase.Ended, 400, 240);
-	}
-
-	static void Draw(int id, params float[] corners)
-	{
-		Touch(id, TouchPhase.Began, corners[0], corners[1]);
-		for (int i = 2; i < corners.Length; i += 2)
-			for (int s = 1; s <= 10; s++)
-				Touch(id, TouchPhase.Moved, Mathf.Lerp(corners[i - 2], corners[i], s / 10f), Mathf.Lerp(corners[i - 1], corners[i + 1], s / 10f));
-		Touch(id, TouchPhase.Ended, corners[corners.Length - 2], corners[corners.Length - 1]);
 	}
 }

@@ -46,20 +46,6 @@ public class InputTests : Stage
 
 public class GestureTests : Stage
 {
-	static void Draw(params Vector2[] corners)
-	{
-		Touch(7, TouchPhase.Began, corners[0].x, corners[0].y);
-		for (int c = 1; c < corners.Length; c++)
-			for (int i = 1; i <= 10; i++)
-			{
-				Vector2 p = corners[c - 1] + (corners[c] - corners[c - 1]) * (i / 10f);
-				Touch(7, TouchPhase.Moved, p.x, p.y);
-			}
-		Vector2 end = corners[corners.Length - 1];
-		Touch(7, TouchPhase.Ended, end.x, end.y);
-		Frames(1);
-	}
-
 	static Vector2[] Spiral()
 	{
 		List<Vector2> points = new List<Vector2>();

@@ -49,6 +49,19 @@ public abstract class Stage : IDisposable
 		return parent;
 	}
 
+	protected static void Draw(params Vector2[] corners)
+	{
+		Touch(7, TouchPhase.Began, corners[0].x, corners[0].y);
+		for (int c = 1; c < corners.Length; c++)
+			for (int i = 1; i <= 10; i++)
+			{
+				Vector2 p = corners[c - 1] + (corners[c] - corners[c - 1]) * (i / 10f);
+				Touch(7, TouchPhase.Moved, p.x, p.y);
+			}
+		Vector2 end = corners[corners.Length - 1];
+		Touch(7, TouchPhase.Ended, end.x, end.y);
+	}
+
 	protected static TextMesh[] TutorialHelper(GameObject helper)
 	{
 		GameObject text = Part(helper, "Text", null);
