@@ -131,7 +131,7 @@ public class ProfileTests : Stage
 	}
 
 	[Fact]
-	public void SavedGuestIsDeletedAndTheMainProfileRenamedButNotDeleted()
+	public void GuestsAreDeletedSavedOrNotAndTheMainProfileRenamedButNotDeleted()
 	{
 		Boot();
 		PERSISTANTCONTROL.CreateMainProfile("Ann");
@@ -142,6 +142,8 @@ public class ProfileTests : Stage
 		PERSISTANTCONTROL.EditProfileName(ids["Ann"], "Anna");
 		PERSISTANTCONTROL.DeleteProfile(ids["Bob"]);
 		PERSISTANTCONTROL.DeleteProfile(ids["Ann"]);
+		PERSISTANTCONTROL.CreateGuestProfile("Dan");
+		PERSISTANTCONTROL.DeleteProfile(ListedProfiles()["Dan"]);
 		Assert.Equal(new string[] { "Anna", "Cat" }, new SortedSet<string>(ListedProfiles().Keys));
 		Restart(true);
 		Assert.Equal(new string[] { "Anna", "Cat" }, new SortedSet<string>(ListedProfiles().Keys));

@@ -1452,7 +1452,8 @@ public class LADATABASE : LAEVENT_RECEIVER
 		
 		try
 		{
-			Directory.Delete (m_sProfileDataDirectory + ProfileID, true);
+			if (Directory.Exists(m_sProfileDataDirectory + ProfileID))
+				Directory.Delete (m_sProfileDataDirectory + ProfileID, true);
 			tabstring ("Deleted Directory " + m_sProfileDataDirectory + ProfileID);
 		}
 		catch (Exception e)
