@@ -29,6 +29,9 @@ public static class Program
 		perCont.AddComponent<LOADINGSCREEN>().m_ScreenWipePref = ScreenWipePrefab();
 		perCont.AddComponent<POPUPMESSAGE>();
 		perCont.AddComponent<GAMEMESSAGE>();
+		AUDIOPLAYER audio = perCont.AddComponent<AUDIOPLAYER>();
+		foreach (AUDIOPLAYER.SOUNDTYPE sound in Enum.GetValues(typeof(AUDIOPLAYER.SOUNDTYPE)))
+			if (sound != AUDIOPLAYER.SOUNDTYPE.NUM_SOUNDS) audio.m_SoundClips[(int)sound] = new AudioClip(sound.ToString(), 0.5f);
 		TOUCHVISUALISER visuals = perCont.AddComponent<TOUCHVISUALISER>();
 		visuals.TapPFXPrefab = Engine.Prefab("TapPFX");
 		visuals.DragPFXPrefab = Engine.Prefab("DragPFX");

@@ -421,8 +421,6 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 			Destroy(gameObject);
 			return;
 		}
-		if(GetComponent<AUDIOPLAYER>()==null)
-			gameObject.AddComponent<AUDIOPLAYER>();
         m_GameSetups = new GAMESETUP[(int)GAMETYPE.GAME_NUMGAMES];
         for( int i = 0; i < (int)GAMETYPE.GAME_NUMGAMES; ++i ) {
             m_GameSetups[i] = new GAMESETUP();

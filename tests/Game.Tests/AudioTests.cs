@@ -44,4 +44,18 @@ public class AudioTests : Stage
 		Engine.Quit();
 		Assert.Empty(Engine.s_Errors);
 	}
+
+	[Fact]
+	public void BootedGamePlaysItsSoundsAndAFinishedSoundsHandleStopsNothingElse()
+	{
+		Boot();
+		AudioSource whistle = AUDIOPLAYER.PlayOneShotSound(AUDIOPLAYER.SOUNDTYPE.CA_WHISTLE);
+		Assert.Same(GameObject.FindGameObjectWithTag("PersistantControl"), whistle.gameObject);
+		Frames(30);
+		AudioSource select = AUDIOPLAYER.PlayOneShotSound(AUDIOPLAYER.SOUNDTYPE.FE_SELECT);
+		AUDIOPLAYER.KillOneShot(whistle);
+		Frames(1);
+		Assert.True(select.isPlaying);
+		Assert.Empty(Engine.s_Errors);
+	}
 }

@@ -49,6 +49,14 @@ public class AUDIOPLAYER : MonoBehaviour
 	void Update()
 	{
 		m_Fade = Mathf.MoveTowards(m_Fade, m_FadeTarget, m_FadeSpeed*Time.deltaTime);
+		for(int i=0; i<m_FXSources.Count; ++i)
+		{
+			if(!m_FXSources[i].isPlaying)
+			{
+				Destroy(m_FXSources[i]);
+				m_FXSources.RemoveAt(i--);
+			}
+		}
 		for(int i=0; i<m_Delayed.Count; ++i)
 		{
 			m_DelayTimes[i] -= Time.deltaTime;
@@ -73,12 +81,8 @@ public class AUDIOPLAYER : MonoBehaviour
 	{
 		if((int)t >= m_SoundClips.Length || m_SoundClips[(int)t] == null)
 			return null;
-		int i = 0;
-		while(i < m_FXSources.Count && m_FXSources[i].isPlaying)
-			++i;
-		if(i == m_FXSources.Count)
-			m_FXSources.Add(gameObject.AddComponent<AudioSource>());
-		AudioSource src = m_FXSources[i];
+		AudioSource src = gameObject.AddComponent<AudioSource>();
+		m_FXSources.Add(src);
 		src.clip = m_SoundClips[(int)t];
 		src.volume = m_FXVolume*m_Fade;
 		src.Play();
