@@ -18,6 +18,19 @@ namespace UnityEngine
 		internal TrackedReference() { }
 
 		public static implicit operator bool(TrackedReference o) { return !ReferenceEquals(o, null) && o.m_Alive; }
+
+		public static bool operator ==(TrackedReference a, TrackedReference b)
+		{
+			bool aNull = !a;
+			bool bNull = !b;
+			if (aNull || bNull) return aNull && bNull;
+			return ReferenceEquals(a, b);
+		}
+
+		public static bool operator !=(TrackedReference a, TrackedReference b) { return !(a == b); }
+
+		public override bool Equals(object o) { return this == o as TrackedReference; }
+		public override int GetHashCode() { return base.GetHashCode(); }
 	}
 
 	public sealed class AnimationEvent

@@ -29,6 +29,7 @@ public abstract class Stage : IDisposable
 		foreach (System.Type t in new System.Type[] { typeof(OPENFAINTIDS), typeof(GESTURES), typeof(TOUCHVISUALISER) })
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 				if (f.GetValue(null) is IDictionary) ((IDictionary)f.GetValue(null)).Clear();
+		typeof(PERSISTANTCONTROL).GetField("ms_EventReceivers", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		Program.Boot();
 		Engine.Step();
 	}

@@ -74,7 +74,7 @@ public class UnlockTests : Stage
 	}
 
 	[Fact]
-	public void AnAchievementOpensWhenItsEventCountIsMet()
+	public void AnAchievementOpensWhenItsEventCountIsMetAndItsPopupMakesWayForTheNext()
 	{
 		Start("Ann");
 		for (int i = 0; i < 49; i++) PERSISTANTCONTROL.ExecuteEvent(LAEVENTTYPE.EVNT_THROWNKNIFE);
@@ -84,6 +84,10 @@ public class UnlockTests : Stage
 		Assert.True(unlocks[ACHIEVEMENTTYPE.KNIVESTHROWN_50].IsUnlocked());
 		Assert.False(unlocks[ACHIEVEMENTTYPE.KNIVESTHROWN_100].IsUnlocked());
 		Assert.Equal(new string[] { TYPELOOKUP.AchievementToDescription(ACHIEVEMENTTYPE.KNIVESTHROWN_50) }, Popups().ToArray());
+		for (int i = 0; i < 50; i++) PERSISTANTCONTROL.ExecuteEvent(LAEVENTTYPE.EVNT_THROWNKNIFE);
+		Frames(150);
+		Assert.Equal(new string[] { TYPELOOKUP.AchievementToDescription(ACHIEVEMENTTYPE.KNIVESTHROWN_100) }, Popups().ToArray());
+		Assert.True(FRONTENDCONTROLLER.GUICamera.GetComponentInChildren<UNLOCKPOPUP>().transform.FindChild("Achievement_Popup").renderer.enabled);
 		Engine.Quit();
 		Assert.Empty(Engine.s_Errors);
 	}
