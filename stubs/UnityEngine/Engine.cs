@@ -170,6 +170,7 @@ namespace UnityEngine
 				if (b is AudioSource) ((AudioSource)b).Tick(Time.deltaTime);
 			}
 			Each(live, "LateUpdate");
+			Each(live, "OnRenderObject");
 			Each(live, "OnGUI");
 			EndOfFrame();
 			Input.Clear();

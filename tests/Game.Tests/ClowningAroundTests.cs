@@ -129,6 +129,9 @@ public class ClowningAroundTests : Stage
 			Assert.Equal("1x", GameObject.Find("HUD_Counter").GetComponent<TextMesh>().text);
 			Engine.SendMessage(pie, "OnTriggerEnter", walker.transform.FindChild("Bip01/Head").collider);
 
+			walker.transform.position = new Vector3(4f, 0f, 2f);
+			Frames(1);
+			Assert.Equal(4f, GameObject.Find("Trigger(Clone)").transform.position.x);
 			GameObject exit = Part(m_Scene, "ExitRight", null);
 			exit.AddComponent<EXITTRIGGER>();
 			Engine.SendMessage(exit, "OnTriggerEnter", GameObject.Find("Trigger(Clone)").collider);
