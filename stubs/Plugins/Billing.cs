@@ -31,7 +31,9 @@ public static class RRInappBillingPluginKit
 
 	public static bool BuyProduct(string productId)
 	{
+		Engine.Broadcast("OnApplicationPause", true);
 		RRInappBillingCallback.AnswerPurchase(productId);
+		Engine.Broadcast("OnApplicationPause", false);
 		return true;
 	}
 

@@ -205,6 +205,11 @@ namespace UnityEngine
 
 	public static class iPhoneUtils
 	{
-		public static void PlayMovieURL(string url, Color bgColor) { Engine.s_Log("PlayMovieURL: " + url); }
+		public static void PlayMovieURL(string url, Color bgColor)
+		{
+			Engine.Broadcast("OnApplicationPause", true);
+			Engine.s_Log("PlayMovieURL: " + url);
+			Engine.Broadcast("OnApplicationPause", false);
+		}
 	}
 }
