@@ -149,7 +149,6 @@ namespace UnityEngine
 
 		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
 		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
 		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
 
@@ -162,17 +161,16 @@ namespace UnityEngine
 
 	public struct Matrix4x4
 	{
-		public float m00, m01, m02, m03;
-		public float m10, m11, m12, m13;
-		public float m20, m21, m22, m23;
-		public float m30, m31, m32, m33;
+		internal float m00, m01, m02, m03;
+		internal float m10, m11, m12, m13;
+		internal float m20, m21, m22, m23;
 
 		public static Matrix4x4 identity
 		{
 			get
 			{
 				Matrix4x4 m = new Matrix4x4();
-				m.m00 = m.m11 = m.m22 = m.m33 = 1f;
+				m.m00 = m.m11 = m.m22 = 1f;
 				return m;
 			}
 		}

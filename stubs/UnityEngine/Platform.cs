@@ -118,7 +118,7 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log(object message) { Engine.s_Log(message + ""); }
+		internal static void Log(object message) { Engine.s_Log(message + ""); }
 		public static void LogWarning(object message) { Engine.s_Log("Warning: " + message); }
 		public static void LogError(object message) { Engine.s_Log("Error: " + message); }
 		public static void Break() { }
