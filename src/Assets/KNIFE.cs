@@ -199,7 +199,7 @@ public class KNIFE : MonoBehaviour {
 					// 物理演算で跳ね返り
 					Vector3 force = Vector3.Reflect( m_vHitPos - m_vStartPos, Vector3.back );
 					force.Normalize();
-					rigidbody.AddForceAtPosition( force * m_fBonusBounce, m_TipTransform.localPosition );
+					rigidbody.AddForceAtPosition( force * m_fBonusBounce, m_TipTransform.position );
 
 				}else{
 					m_bMissTarget	=	true;
