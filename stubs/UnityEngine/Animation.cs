@@ -284,6 +284,8 @@ namespace UnityEngine
 
 		public int length { get { return m_Times.Length; } }
 
+		public Keyframe this[int index] { get { return new Keyframe(m_Times[index]); } }
+
 		public float Evaluate(float time)
 		{
 			int n = m_Times.Length;
@@ -293,5 +295,17 @@ namespace UnityEngine
 				if (time < m_Times[i]) return Mathf.Lerp(m_Values[i - 1], m_Values[i], (time - m_Times[i - 1]) / (m_Times[i] - m_Times[i - 1]));
 			return m_Values[n - 1];
 		}
+	}
+
+	public struct Keyframe
+	{
+		float m_Time;
+
+		internal Keyframe(float time)
+		{
+			m_Time = time;
+		}
+
+		public float time { get { return m_Time; } }
 	}
 }

@@ -6,7 +6,7 @@ using Xunit;
 public class RulesTests : Stage
 {
 	[Fact]
-	public void AnimationControllerPlaysASequenceThroughItsClipsInOrder()
+	public void AnimationControllerPlaysSequencesThroughItsClipsInOrderSkippingUnknownOnesOnEachLayer()
 	{
 		GameObject go = new GameObject("Performer");
 		go.active = false;
@@ -31,6 +31,24 @@ public class RulesTests : Stage
 		Assert.Equal(new string[] { "Bow_In", "Bow_Out" }, ends.ToArray());
 		Assert.Equal(-1, ctrl.GetCurrentSequence(0));
 		Assert.False(anim.IsPlaying("Bow_Out"));
+
+		ends.Clear();
+		ctrl.QueueAtEnd(0, new int[] { 99, 3 });
+		Frames(26);
+		Assert.Equal(new string[] { "Bow_In", "Bow_Out" }, ends.ToArray());
+
+		anim.AddClip(new AnimationClip("Wave", 0.3f));
+		ctrl.AddAnimationSequence(5, "Bow_In", "Bow_Out");
+		ctrl.SetSequenceAsInOut(5);
+		ctrl.AddAnimationSequence(6, "Wave");
+		ctrl.AddCallback("Wave", 0.3f, delegate() { ends.Add("Wave"); });
+		ends.Clear();
+		ctrl.PlayNow_EmptyQueue(0, 5);
+		Frames(20);
+		ctrl.PlayNow_EmptyQueue(1, 6);
+		Frames(12);
+		Assert.True(ctrl.IsPlaying(0, "Bow_In"));
+		Assert.Equal(new string[] { "Bow_In", "Wave" }, ends.ToArray());
 		Assert.Empty(Engine.s_Errors);
 	}
 

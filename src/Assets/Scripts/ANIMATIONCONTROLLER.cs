@@ -177,8 +177,8 @@ public class ANIMATIONCONTROLLER : MonoBehaviour
             
             m_AnimationStartOffsets.Add(tac.AnimationName,offsetVal);
             
-            offsetVal.x = tac.LocalPosition_x.Evaluate((float)(tac.LocalPosition_x.length));
-            offsetVal.z = tac.LocalPosition_z.Evaluate((float)(tac.LocalPosition_z.length));
+            offsetVal.x = EvaluateAtEnd(tac.LocalPosition_x);
+            offsetVal.z = EvaluateAtEnd(tac.LocalPosition_z);
             
             m_AnimationEndOffsets.Add(tac.AnimationName,offsetVal);
             
@@ -191,15 +191,20 @@ public class ANIMATIONCONTROLLER : MonoBehaviour
             
             m_AnimationStartRotations.Add(tac.AnimationName,offsetRot);
             
-            offsetRot.x = tac.LocalRotation_x.Evaluate((float)(tac.LocalRotation_x.length));
-            offsetRot.y = tac.LocalRotation_y.Evaluate((float)(tac.LocalRotation_y.length));
-            offsetRot.z = tac.LocalRotation_z.Evaluate((float)(tac.LocalRotation_z.length));
-            offsetRot.w = tac.LocalRotation_w.Evaluate((float)(tac.LocalRotation_w.length));
+            offsetRot.x = EvaluateAtEnd(tac.LocalRotation_x);
+            offsetRot.y = EvaluateAtEnd(tac.LocalRotation_y);
+            offsetRot.z = EvaluateAtEnd(tac.LocalRotation_z);
+            offsetRot.w = EvaluateAtEnd(tac.LocalRotation_w);
             
             m_AnimationEndRotations.Add(tac.AnimationName,offsetRot);
             
         }
         
+    }
+
+    private static float EvaluateAtEnd(AnimationCurve curve)
+    {
+        return curve.length > 0 ? curve.Evaluate(curve[curve.length - 1].time) : curve.Evaluate(0.0f);
     }
 
     void RunCallbacks()
@@ -281,9 +286,7 @@ public class ANIMATIONCONTROLLER : MonoBehaviour
                             m_fCurrentAnimationTimes[i] = m_fCurrentAnimationLengths[i];
                             m_asCurrentAnimationStates[i].time = m_fCurrentAnimationTimes[i];
                             m_bHasAnimation[i] = true;
-                            RunCallbacks();
-                            m_bInAnimationUpdate = false;
-                            return;
+                            continue;
                         }
                         bool skipIncrement = m_iCurrentSequenceIndex[i] == 1 && m_AnimationSeqIsInLoopOut[m_iCurrentAnimationSequence[i]] == true && m_qAnimationSequenceQueue[i].Count == 0;
                         if(skipIncrement == false)
@@ -656,7 +659,7 @@ public class ANIMATIONCONTROLLER : MonoBehaviour
             return;
         }
 
-        if(ApplyBip01Offsets && m_bInAnimationUpdate == false)
+        if(ApplyBip01Offsets && LayerNum == 0 && m_bInAnimationUpdate == false)
         {
             m_QueuedSetAnim.LayerNum = LayerNum;
             m_QueuedSetAnim.anim = anim;
@@ -734,6 +737,8 @@ public class ANIMATIONCONTROLLER : MonoBehaviour
                 
                 if(m_AnimationSequences.ContainsKey(qsID.SeqID) && m_AnimationSequences[qsID.SeqID].AnimSequence.Length > 0)
                 {
+                    m_iCurrentAnimationSequence[LayerNum] = qsID.SeqID;
+                    m_fCurrentAnimationCrossFade[LayerNum] = qsID.CrossFade;
                     SetCurrentAnimation(LayerNum,m_AnimationSequences[qsID.SeqID].AnimSequence[0],qsID.CrossFade);
                 }
                 else
