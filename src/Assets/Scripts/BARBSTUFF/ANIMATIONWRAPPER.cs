@@ -160,7 +160,7 @@ public class ANIMATIONWRAPPER : MonoBehaviour
 
     void OnAnimationStart(AnimationEvent AE)
     {
-        if (!animstarted)
+        if (!animstarted || AE.animationState.clip.name != m_sCurrentAnimation)
         {
             animstarted = true;
             animended = false;
@@ -481,6 +481,7 @@ public class ANIMATIONWRAPPER : MonoBehaviour
 
     public void EndSequence(bool bQuick = false)
     {
+        bool bWasPlayingSequence = m_bPlayingInLoopOut || m_bPlayingInOut;
         if (m_bPlayingInLoopOut)
             EndInLoopOutSequence(bQuick);
 
@@ -489,7 +490,7 @@ public class ANIMATIONWRAPPER : MonoBehaviour
 
         m_bPlayingLoopedSeq = false;
 
-        if (!m_bPlayingInLoopOut && !m_bPlayingInOut && bQuick)
+        if (!bWasPlayingSequence && bQuick)
         {
             m_asLastQueuedAnimState = this.animation.CrossFadeQueued("idle", 0.5f, QueueMode.PlayNow);
             m_asCurrentAnimState = m_asLastQueuedAnimState;
