@@ -697,6 +697,8 @@ public class PSPINMANAGER_TUTORIAL : MonoBehaviour
     bool SwipeUpdate(int FingerID, Vector2 pos)
     {
         Vector2 screenDelta = m_StartPos - pos;
+        screenDelta.x /= Screen.width;
+        screenDelta.y /= Screen.height;
 
         if (screenDelta.sqrMagnitude > 0.04f) // a gesture that should trigger after a little distance travelled
         {

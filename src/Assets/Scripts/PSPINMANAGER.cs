@@ -713,6 +713,8 @@ public class PSPINMANAGER : MonoBehaviour {
 	bool SwipeUpdate(int FingerID, Vector2 pos)
 	{		
         Vector2 SwipeVec = m_StartPos - pos;
+		SwipeVec.x/=Screen.width;
+		SwipeVec.y/=Screen.height;
 
 		if(SwipeVec.sqrMagnitude > MAX_SWIP_LENGTH*MAX_SWIP_LENGTH )
 		{
