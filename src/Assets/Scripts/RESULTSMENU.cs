@@ -334,6 +334,7 @@ public class RESULTSMENU : MonoBehaviour
 	
 		m_PerformerAnimSet = false;
 
+		System.Array.Clear(m_PFXDone, 0, m_PFXDone.Length);
 		PERFORMERSELECTION.SelectPerformer(m_Game);
 	}
 	
