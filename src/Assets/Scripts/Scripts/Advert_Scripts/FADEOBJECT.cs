@@ -91,6 +91,11 @@ public class FADEOBJECT : MonoBehaviour {
 		if(blend == 1.0f)
 		{
 			m_bNeedUpdates = false;
+			for(int i=0; i<m_Renderers.Length; i++)
+			{
+				Color my_c = m_Target[i];
+				m_Renderers[i].material.color = new Color(my_c.r, my_c.g, my_c.b, Mathf.Min(m_MaxAlpha[i], my_c.a));
+			}
 			if(m_FadeIn)
 			{
 				if(!m_bAnimationPlaying)
