@@ -152,7 +152,7 @@ public class GESTUREDISPLAY : MonoBehaviour {
 		{
 			foreach(GESTUREDETECTORID id in actions)
 			{
-				DisplayGesture(id);
+				DisplayGesture(id, OnEndCurr, OnEndAll);
 			}
 		}
 	}
