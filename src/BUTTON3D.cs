@@ -191,7 +191,7 @@ public class BUTTON3D : MonoBehaviour {
 			m_fRaiseDistWant = RaiseFactor;
 			m_fScaleWant = ScaleFactor * m_ScaleFactorAdjust;
 			Vector3 ScaleWant = m_OriginS * m_fScaleWant;
-			Vector3 curScale = transform.localScale;
+			Vector3 curScale = m_OriginS;
 			m_fScaleSpeed = (ScaleWant-curScale).magnitude / ScaleSpeed;
 
             // Call any methods that want to run on hover
