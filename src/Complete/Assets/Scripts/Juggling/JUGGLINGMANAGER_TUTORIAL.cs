@@ -420,7 +420,7 @@ public class JUGGLINGMANAGER_TUTORIAL : MonoBehaviour
 			else
 			{
 				SetJohnDoeTimer(0.0f);
-				SetDoTap(true);
+				SetDoTap(m_eTutorialStage > Stage.Pausing);
 				SetBallPfxRenderState(false);
 			}
 			if (m_fPowerGuageTimer <= 0.0f)
