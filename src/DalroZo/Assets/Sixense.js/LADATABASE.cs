@@ -2562,20 +2562,24 @@ public class LADATABASE : LAEVENT_RECEIVER
 				int ATTEMPT_YEAR		 		= br.ReadInt32();
 				int ATTEMPT_HOUR		 		= br.ReadInt32();
 				int ATTEMPT_MINUTE		 		= br.ReadInt32();
-				m_PlayData.GameAttemptDateTime 	= new DateTime( ATTEMPT_YEAR, 
+				DateTime legacyDateTime 	= new DateTime( ATTEMPT_YEAR, 
 					ATTEMPT_MONTH,
 					ATTEMPT_DAY,
 					ATTEMPT_HOUR,
 					ATTEMPT_MINUTE,
 					0);
 
-				m_PlayData.GameAttemptDuration	= br.ReadUInt32();
-				m_PlayData.Completed			= br.ReadBoolean();
-				m_PlayData.GameAttemptResult.Game = (GAMETYPE)br.ReadInt32();
-				m_PlayData.GameAttemptResult.Difficulty = (DIFFICULTY)br.ReadInt32(); // DIFFICULTY ENUM
-				m_PlayData.GameAttemptResult.Level = br.ReadInt32(); // LEVEL INT
-				m_PlayData.GameAttemptResult.TotalScore = br.ReadUInt32();// SCORE
-				m_PlayData.GameAttemptResult.Rating = (RATING)br.ReadInt32(); // RATING
+				uint legacyDuration		= br.ReadUInt32();
+				bool legacyCompleted	= br.ReadBoolean();
+				GAMETYPE legacyGame		= (GAMETYPE)br.ReadInt32();
+				GAMERESULT legacyResult = AllocGameResult(legacyGame);
+				legacyResult.Game = legacyGame;
+				legacyResult.Difficulty = (DIFFICULTY)br.ReadInt32(); // DIFFICULTY ENUM
+				legacyResult.Level = br.ReadInt32(); // LEVEL INT
+				legacyResult.TotalScore = br.ReadUInt32();// SCORE
+				legacyResult.Rating = (RATING)br.ReadInt32(); // RATING
+				m_PlayData = new PLAYDATA(legacyDateTime, legacyDuration, legacyResult, legacyCompleted);
+				m_CurrProfile.PlayDataListLoaded.Add(m_PlayData);
 				tabstring("Attempt Date       = " + m_PlayData.GameAttemptDateTime.Day.ToString("00") + "-" 
 				          + m_PlayData.GameAttemptDateTime.Month.ToString("00") + "-"
 				          + m_PlayData.GameAttemptDateTime.Year.ToString("0000") + " "
