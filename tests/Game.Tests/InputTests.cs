@@ -34,6 +34,12 @@ public class InputTests : Stage
 			Touch(2, TouchPhase.Moved, 340, 100);
 			Touch(2, TouchPhase.Ended, 340, 100);
 			Assert.Equal(new[] { "drag 300", "end 340" }, seen.ToArray());
+
+			seen.Clear();
+			Touch(3, TouchPhase.Began, 400, 100);
+			Touch(3, TouchPhase.Moved, 440, 100);
+			Touch(3, TouchPhase.Canceled, 440, 100);
+			Assert.Equal(new[] { "drag 400", "end 440" }, seen.ToArray());
 		}
 		finally
 		{

@@ -101,6 +101,19 @@ public class TOUCHINPUT : MonoBehaviour {
 					}
 					break;
 				case TouchPhase.Canceled:
+					TouchTracker tc = TouchTrackers[finger.fingerId];
+					if (tc.Type == TouchType.TYPE_DRAG) {
+						foreach (TOUCHDRAG_CALLBACKLIST cb in CurrDragWatchers[finger.fingerId]) {
+							cb.end(finger.fingerId, finger.position);
+						}
+						CurrDragWatchers.Remove(finger.fingerId);
+					}
+					else if (tc.Type == TouchType.TYPE_HOLD) {
+						foreach (TOUCHHOLD_CALLBACKLIST cb in CurrHoldWatchers[finger.fingerId]) {
+							cb.end(finger.fingerId, finger.position);
+						}
+						CurrHoldWatchers.Remove(finger.fingerId);
+					}
 					TouchTrackers.Remove(finger.fingerId);
 					break;
 				case TouchPhase.Moved:
