@@ -58,7 +58,7 @@ public class COPYHIERARCHYCOMPONENTS : MonoBehaviour {
 			CharacterJoint sj = source.GetComponent<CharacterJoint>();
 			CharacterJoint dj = dest.gameObject.AddComponent<CharacterJoint>();
 
-			string n = sj.name;
+			string n = sj.connectedBody != null ? sj.connectedBody.name : null;
 			// find the object
 			for (Transform g = dj.transform.parent; g != null; g = g.parent) {
 				if (g.name == n) {
