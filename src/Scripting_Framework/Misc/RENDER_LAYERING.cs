@@ -20,7 +20,12 @@ public class RENDER_LAYERING : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		int basequeue = GameObjectRenderLayers[0].ObjectsInLayer[0].GetComponentInChildren<Renderer>().sharedMaterial.renderQueue;
+		if (GameObjectRenderLayers == null || GameObjectRenderLayers.Length == 0 || GameObjectRenderLayers[0] == null
+			|| GameObjectRenderLayers[0].ObjectsInLayer == null || GameObjectRenderLayers[0].ObjectsInLayer.Length == 0
+			|| !GameObjectRenderLayers[0].ObjectsInLayer[0]) return;
+		Renderer baserend = GameObjectRenderLayers[0].ObjectsInLayer[0].GetComponentInChildren<Renderer>();
+		if (baserend == null) return;
+		int basequeue = baserend.sharedMaterial.renderQueue;
 		if (GameObjectRenderLayers != null) {
 			foreach (RenderLayer rl in GameObjectRenderLayers) {
 				if (rl.ObjectsInLayer != null) {
