@@ -14,8 +14,9 @@ public class HighDiveTests : Stage
 		int good = TapOnGauge(delegate { return game.m_iState == HIGHDIVEMANAGER.HDSTATE.BOARD; });
 		int jump = Mathf.CeilToInt(100 * ((float)good / (float)(good + 1)));
 		for (int i = 0; i < 300 && game.m_iState != HIGHDIVEMANAGER.HDSTATE.FALL_LOOP; i++) Frames(1);
+		float prompted = Time.time + Time.deltaTime;
 		Draw(new Vector2(300, 350), new Vector2(450, 350), new Vector2(450, 200), new Vector2(300, 200), new Vector2(300, 350));
-		int bonus = Mathf.CeilToInt(40 * 0.2f * (1.0f - Mathf.Clamp01((99.0f / 30.0f) / Time.time)));
+		int bonus = Mathf.CeilToInt(40 * 0.2f * (1.0f - Mathf.Clamp01((Time.time - prompted) / JOHNDOECONTROLLER.GetSequenceLength((int)TRICKGESTURE.SQUARE))));
 		Frames(135);
 		Draw(new Vector2(400, 380), new Vector2(280, 260), new Vector2(520, 260), new Vector2(400, 380));
 		Frames(200);

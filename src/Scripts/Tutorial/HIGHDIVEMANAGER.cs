@@ -365,6 +365,7 @@ public class HIGHDIVEMANAGER : MonoBehaviour
 					else if(m_iNTricks > 0)
 					{
 						SetGestureDetection(GESTURE.TRICK);
+						StartGestureScoreTimer();
 					}
 					
 					m_bJohnPlaying = true;
@@ -841,9 +842,9 @@ public class HIGHDIVEMANAGER : MonoBehaviour
 
 	int GetCurrentGestureBonus()
 	{
-		float fTimeFromBeginningToEndOfSeq = JOHNDOECONTROLLER.GetSequenceLength(m_iTrickIdx);
+		float fTimeFromBeginningToEndOfSeq = JOHNDOECONTROLLER.GetSequenceLength((int)m_TrickList[m_iTrickIdx].RequiredMovement);
 		float fTimeToComplete = Time.time - m_fGestureTimer;
-		float fminusBonusPerSec = 1.0f - (Mathf.Clamp01(fTimeFromBeginningToEndOfSeq / fTimeToComplete));
+		float fminusBonusPerSec = 1.0f - (Mathf.Clamp01(fTimeToComplete / fTimeFromBeginningToEndOfSeq));
 
 		int iResult = Mathf.CeilToInt(m_TrickList[m_iTrickIdx].ScoreOnSuccess * 0.2f * fminusBonusPerSec);
 		return iResult;
