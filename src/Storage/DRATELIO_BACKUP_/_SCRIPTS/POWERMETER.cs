@@ -161,7 +161,7 @@ public class POWERMETER : MonoBehaviour
 
     public static void SetPowerSize(float Size)
     {
-        m_fSize = 1.5f;
+        m_fSize = Size;
     }
 
     public static void SetEnable(bool enable)
