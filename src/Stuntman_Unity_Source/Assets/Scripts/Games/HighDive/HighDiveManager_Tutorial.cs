@@ -474,6 +474,7 @@ public class HIGHDIVEMANAGER_TUTORIAL : MonoBehaviour
                         else if (m_iNTricks > 0)
                         {
                             SetGestureDetection(GESTURE.TRICK);
+                            StartGestureScoreTimer();
                         }
 
                         m_bJohnPlaying = true;
@@ -884,9 +885,9 @@ public class HIGHDIVEMANAGER_TUTORIAL : MonoBehaviour
 
     private int GetCurrentGestureBonus()
     {
-        float animLength = JOHNDOECONTROLLER.GetSequenceLength(m_iTrickIdx);
+        float animLength = JOHNDOECONTROLLER.GetSequenceLength((int)m_TrickList[m_iTrickIdx].RequiredMovement);
         float timeElapsed = Time.time - m_fGestureTimer;
-        float fracRemaining = 1.0f - (Mathf.Clamp01(animLength / timeElapsed));
+        float fracRemaining = 1.0f - (Mathf.Clamp01(timeElapsed / animLength));
         int bonus = Mathf.CeilToInt(m_TrickList[m_iTrickIdx].ScoreOnSuccess * 0.2f * fracRemaining);
         return bonus;
     }
