@@ -23,6 +23,7 @@ public class CA_CAMERA : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		
+		m_vAimPosition = GetAimPosition();
 		Vector3 TargetPos = m_vAimPosition - transform.position;
 		
 		Quaternion TargetRot = Quaternion.LookRotation(TargetPos);
