@@ -214,6 +214,7 @@ public class PLATE : MonoBehaviour
 	private void InitFall()
 	{
 		m_bFell = true;
+		m_Action = ACTION.FALL;
 		m_bScorable = false;
 		if ( m_ManagerScript )
 		{
