@@ -113,7 +113,7 @@ public class RANDOMTAPGENERATOR : MonoBehaviour
 			
 			//Create...
 			b.PFX = SpawnPFX(b.Position);
-			b.AnimCtrl = b.PFX.GetComponentInChildren<ANIMATIONCONTROLLER>();
+			b.AnimCtrl = (b.PFX != null) ? b.PFX.GetComponentInChildren<ANIMATIONCONTROLLER>() : null;
 			
 			//All sorted! Insert it into the correct list
 			m_ActiveTaps.Add(b);	
@@ -170,9 +170,12 @@ public class RANDOMTAPGENERATOR : MonoBehaviour
 			x.SpawnTime = Time.time;
 			m_InActiveTaps.Add(x);	
 			
-			ANIMATIONCONTROLLER AC = x.PFX.transform.GetChild(0).GetComponent<ANIMATIONCONTROLLER>();
-			AC.PlayNow_EmptyQueue( 0, (int) ANIMATION_IDS.FADE_OUT_FAIL ); 
-			AC.SetAnimationSpeed(0, 0.0f);
+			if(x.PFX != null)
+			{
+				ANIMATIONCONTROLLER AC = x.PFX.transform.GetChild(0).GetComponent<ANIMATIONCONTROLLER>();
+				AC.PlayNow_EmptyQueue( 0, (int) ANIMATION_IDS.FADE_OUT_FAIL ); 
+				AC.SetAnimationSpeed(0, 0.0f);
+			}
 
 			
 			SpawnPFX2( x.Position, true, 1.0f );
@@ -202,9 +205,12 @@ public class RANDOMTAPGENERATOR : MonoBehaviour
 			x.SpawnTime = Time.time;
 			m_InActiveTaps.Add(x);	//only coz it is convinient
 		
-			ANIMATIONCONTROLLER AC = x.PFX.transform.GetChild(0).GetComponent<ANIMATIONCONTROLLER>();
-			AC.PlayNow_EmptyQueue( 0, (int) ANIMATION_IDS.FADE_OUT_WIN ); 
-			AC.SetAnimationSpeed(0, 0.0f);
+			if(x.PFX != null)
+			{
+				ANIMATIONCONTROLLER AC = x.PFX.transform.GetChild(0).GetComponent<ANIMATIONCONTROLLER>();
+				AC.PlayNow_EmptyQueue( 0, (int) ANIMATION_IDS.FADE_OUT_WIN ); 
+				AC.SetAnimationSpeed(0, 0.0f);
+			}
 			
 			SpawnPFX2( x.Position, false, accuracy * accuracy );
 
