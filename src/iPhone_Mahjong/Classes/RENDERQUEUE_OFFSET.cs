@@ -15,7 +15,7 @@ public class RENDERQUEUE_OFFSET : MonoBehaviour
 			{
 				if (bRecursive)
 				{
-					foreach (Renderer r in GetComponentsInChildren<Renderer>())
+					foreach (Renderer r in obj.GetComponentsInChildren<Renderer>())
 					{
 						r.material.renderQueue = r.sharedMaterial.renderQueue + iOffset;
 					}
