@@ -145,12 +145,12 @@ public class PSPINMANAGER_TUTORIAL : MonoBehaviour
 
         if (m_Performer.IsIdle)
         {
-            int val = 0;
-            if (val != m_iIsLeftSetup)
+            int isLeft = 0;
+            if (isLeft != m_iIsLeftSetup)
             {
-                bool left = m_bAnimsMirrorPlayer ? val == 0 : val == 1;
+                bool bFlip = m_bAnimsMirrorPlayer ? isLeft == 0 : isLeft == 1;
 
-                Vector3 vNewSpinnerScale = new Vector3(left ? -1.0f: 1.0f, 1, 1);
+                Vector3 vNewSpinnerScale = new Vector3(bFlip ? -1.0f: 1.0f, 1, 1);
                 m_Performer.transform.localScale = vNewSpinnerScale;
 
                 GameObject[] poles = GameObject.FindGameObjectsWithTag("PoleInstance");
@@ -159,7 +159,7 @@ public class PSPINMANAGER_TUTORIAL : MonoBehaviour
                     p.transform.localScale = vNewSpinnerScale;
                 }
 
-                m_iIsLeftSetup = val;
+                m_iIsLeftSetup = isLeft;
             }
         }
     }
@@ -306,10 +306,10 @@ public class PSPINMANAGER_TUTORIAL : MonoBehaviour
         offsetDist++;
 
         // Radiate out from centre
-        bool bPassNumber = false;
+        bool bIsRight = false;
         while (iPoleIndex > 0)
         {
-            int iPolePosID = bPassNumber ? -offsetDist : offsetDist;
+            int iPolePosID = bIsRight ? -offsetDist : offsetDist;
             // Set Left and Right bounds
             if (m_LeftSide > iPolePosID)
             {
@@ -323,7 +323,7 @@ public class PSPINMANAGER_TUTORIAL : MonoBehaviour
             int polePos = 3 - iPolePosID;
             GameObject basePiece = (GameObject)UnityEngine.Object.Instantiate(iPoleIndex <= 2 ? m_EndPiecePref : m_FlatPiecePref);
             m_goPoles[polePos] = (GameObject)UnityEngine.Object.Instantiate(m_PolePref);
-            if (!bPassNumber)
+            if (!bIsRight)
             {
                 basePiece.transform.localScale = new Vector3(-1f, 1f, 1f);
             }
@@ -331,8 +331,8 @@ public class PSPINMANAGER_TUTORIAL : MonoBehaviour
             m_goPoles[polePos].transform.position = new Vector3(-iPolePosID * m_fPoleDistance, 0, 0) + centreOffset;
 
             iPoleIndex--;
-            if (bPassNumber) { offsetDist++; }
-            bPassNumber = !bPassNumber;
+            if (bIsRight) { offsetDist++; }
+            bIsRight = !bIsRight;
         }
 
         SetHiLightPostion(0);
@@ -349,9 +349,9 @@ public class PSPINMANAGER_TUTORIAL : MonoBehaviour
         plateObj.transform.parent = null;
         plateObj.tag = "PlateInstance";
         plateObj.transform.position = pole.transform.position + new Vector3(0f, 1.5f, 0f);
-        Quaternion oldRot = Quaternion.identity;
-        oldRot.x = -1;
-        plateObj.transform.rotation = oldRot;
+        Quaternion mirrorPlate = Quaternion.identity;
+        mirrorPlate.x = -1;
+        plateObj.transform.rotation = mirrorPlate;
         plateObj.transform.localScale = Vector3.one;
         PLATE plateControl = plateObj.GetComponent<PLATE>();
         plateControl.m_iPositionID = iPoleID;

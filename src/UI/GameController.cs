@@ -445,21 +445,21 @@ public class JUGGLINGRESULT : GAMERESULT
 	{
 		steps = new RESULTSSTEP[2];
 
+		RESULTSSTEP trickPerf = new RESULTSSTEP();
+		trickPerf.ResultsText = NumTricksPerformed + " Trick" + (NumTricksPerformed == 1 ? "" : "s") + " Performed:";
+		trickPerf.TotalScore = (uint)TrickScore;
+		trickPerf.ScoreCounter = 0;
+		trickPerf.AtMax = false;
+
+		int percentage = Mathf.FloorToInt((TotalAccuracy / (float)(NumTapsAvailable)) * 100 + 0.5f);
 		RESULTSSTEP accuracy = new RESULTSSTEP();
-		accuracy.ResultsText = NumTricksPerformed + " Trick" + (NumTricksPerformed == 1 ? "" : "s") + " Performed:";
-		accuracy.TotalScore = (uint)TrickScore;
+		accuracy.ResultsText = percentage + "% Juggling Accuracy:";
+		accuracy.TotalScore = (uint)TapScore;
 		accuracy.ScoreCounter = 0;
 		accuracy.AtMax = false;
 
-		int percentage = Mathf.FloorToInt((TotalAccuracy / (float)(NumTapsAvailable)) * 100 + 0.5f);
-		RESULTSSTEP trick = new RESULTSSTEP();
-		trick.ResultsText = percentage + "% Juggling Accuracy:";
-		trick.TotalScore = (uint)TapScore;
-		trick.ScoreCounter = 0;
-		trick.AtMax = false;
-
-		steps[0] = accuracy;
-		steps[1] = trick;		
+		steps[0] = trickPerf;
+		steps[1] = accuracy;		
 	}
 
 	public override void Read(System.IO.BinaryReader br)

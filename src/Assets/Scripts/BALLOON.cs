@@ -8,11 +8,11 @@ public class BALLOON : MonoBehaviour
 	
 	void Update ()
 	{
-		float normal_z = Mathf.Abs(transform.forward.x);
-		float normal_zero = Mathf.Abs(transform.forward.z);
+		float normal_x = Mathf.Abs(transform.forward.x);
+		float normal_z = Mathf.Abs(transform.forward.z);
 		
-		Color lamp_base = Color.Lerp(Color.yellow, Color.green, normal_z);
-		Color lamp = Color.Lerp(lamp_base,Color.red, normal_zero);
+		Color lamp_base = Color.Lerp(Color.yellow, Color.green, normal_x);
+		Color lamp = Color.Lerp(lamp_base,Color.red, normal_z);
 		
 		Component[] pointLights = GetComponentsInChildren(typeof(Light), true) as Component[];
 		foreach (Light light in pointLights)

@@ -252,8 +252,8 @@ public class TIGERMANAGER_TUTORIAL : MonoBehaviour
 
 					while(m_QueuedThrows.Count > 0)
 					{
-						GameObject queue = m_QueuedThrows.Dequeue();
-						queue.GetComponent<PODIUM>().SetHungerHiLightOn(0);
+						GameObject SelectedPodium = m_QueuedThrows.Dequeue();
+						SelectedPodium.GetComponent<PODIUM>().SetHungerHiLightOn(0);
 					}
 				}
 			}
@@ -291,8 +291,8 @@ public class TIGERMANAGER_TUTORIAL : MonoBehaviour
 		{
 			if(m_QueuedThrows.Count > 0)
 			{
-				GameObject queue = m_QueuedThrows.Dequeue();
-				PODIUM queuedPodium = queue.GetComponent<PODIUM>();
+				GameObject SelectedPodium = m_QueuedThrows.Dequeue();
+				PODIUM queuedPodium = SelectedPodium.GetComponent<PODIUM>();
 
 				if(queuedPodium.ReadyForTreat())
 				{

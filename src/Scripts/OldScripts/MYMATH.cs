@@ -190,10 +190,10 @@ public static class MYMATH {
 		float heightDif = End.y-Start.y;
 		Start.y = End.y = 0.0f;
 		trajectory = End-Start;
-		float magSqr = (Start-End).magnitude;
-		trajectory.x /= magSqr;
-		trajectory.y /= magSqr;
-		trajectory.z /= magSqr;
+		float fDistance = (Start-End).magnitude;
+		trajectory.x /= fDistance;
+		trajectory.y /= fDistance;
+		trajectory.z /= fDistance;
 		
 		// shorthand for the value of the gravity force on the y-axis
 		float g = -Physics.gravity.y;
@@ -201,7 +201,7 @@ public static class MYMATH {
 		float s = initialSpeed;
 		
 		// calculate the angle required to hit the target
-		float root = s*s*s*s - g * (g * (magSqr*magSqr) + (2.0f * heightDif * (s*s)));
+		float root = s*s*s*s - g * (g * (fDistance*fDistance) + (2.0f * heightDif * (s*s)));
 		
 		if (root < 0.0f)
 		{
@@ -210,7 +210,7 @@ public static class MYMATH {
 		}
 		
 		float rootsqr = Mathf.Sqrt(root);
-		angle = -Mathf.Atan((s*s - rootsqr)/(g*magSqr));
+		angle = -Mathf.Atan((s*s - rootsqr)/(g*fDistance));
 		trajectory = Quaternion.AngleAxis(57.29578f*angle, Vector3.Cross(Vector3.up, trajectory))*trajectory;
 		return true;
 	}

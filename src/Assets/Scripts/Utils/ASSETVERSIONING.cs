@@ -295,7 +295,7 @@ public static class ASSETVERSIONING //class that is able to check a WWW server c
 			if(m_LevellingDownloader != null)
 				m_LevellingDownloader.Dispose();
 			
-			int versusion = -1;
+			int cachedVersion = -1;
 			try
 			{
 				if(File.Exists(sCacheLevellingInfo))
@@ -307,12 +307,12 @@ public static class ASSETVERSIONING //class that is able to check a WWW server c
 						if(verStream != null)
 						{
 							string verNum = verStream.ReadToEnd();
-							if(int.TryParse(verNum, out versusion))
+							if(int.TryParse(verNum, out cachedVersion))
 							{}
 							else
 							{
 								PERSISTANTCONTROL.AndroidDebugLog("Fail parse levelling version");
-								versusion = -1;
+								cachedVersion = -1;
 							}
 							
 							verStream.Close();
@@ -321,7 +321,7 @@ public static class ASSETVERSIONING //class that is able to check a WWW server c
 						else
 						{
 							PERSISTANTCONTROL.AndroidDebugLog("Levelling Version File Stream Null");
-							versusion = -1;
+							cachedVersion = -1;
 						}
 					}
 				}
@@ -329,10 +329,10 @@ public static class ASSETVERSIONING //class that is able to check a WWW server c
 			catch(System.Exception e)
 			{
 				PERSISTANTCONTROL.AndroidDebugLog("Couldnt check Cached Levelling version\n"+e.GetType().ToString()+": "+e.Message);
-				versusion = -1;
+				cachedVersion = -1;
 			}
 			
-			if(m_VersionNumbers[10] > versusion)
+			if(m_VersionNumbers[10] > cachedVersion)
 			{
 				m_LevellingDownloaderUsedCache = false;
 				

@@ -439,19 +439,19 @@ public class KNIFETHROWMANAGER_TUTORIAL : MonoBehaviour
 			m_Rising = false;
 		
 		// Automatic addition of offsets
-		float result;	
-		float duration;
+		float Target;	
+		float ApproachRate;
 		if( m_Rising )
 		{
-			duration = 0.1f;
-			result = 1.0f;
+			ApproachRate = 0.1f;
+			Target = 1.0f;
 		}
 		else
 		{
-			duration = 0.5f;
-			result = 0.0f;
+			ApproachRate = 0.5f;
+			Target = 0.0f;
 		}
-		m_OffsetMagnetude = Mathf.SmoothDamp( m_OffsetMagnetude, result, ref m_OffsetVelocity, duration );
+		m_OffsetMagnetude = Mathf.SmoothDamp( m_OffsetMagnetude, Target, ref m_OffsetVelocity, ApproachRate );
 		
 		if( m_bKnifeAvailable && Time.timeScale == 1.0f )
 		{

@@ -35,31 +35,31 @@ public class DOWNLOADMENU : MonoBehaviour
 
     void SetupState()
     {
-        DisplayState    oldstate = m_State;
+        DisplayState    newstate = m_State;
         Status = PERSISTANTCONTROL.RequestGameStatus(WatchingDownload);
         switch (Status)
         {
 			case -1:
 			case 0:
-				oldstate = DisplayState.InternetError;
+				newstate = DisplayState.InternetError;
 				break;
 			case 1:
-				oldstate = DisplayState.Confirmation;
+				newstate = DisplayState.Confirmation;
 				break;
 			case 4:
-				oldstate = DisplayState.Corruption;
+				newstate = DisplayState.Corruption;
 				break;
 			default:
-				oldstate = DisplayState.Downloading;
+				newstate = DisplayState.Downloading;
 				AMBIENTBAHAVIOURCONTROLLER.ForceSpawning(true);
 				break;
         }
 
         // Prevent from flicking between states
-        if (oldstate != m_State && Mathf.Abs(Time.realtimeSinceStartup - m_fTimeBecameDownloading) >= 2.0f )
+        if (newstate != m_State && Mathf.Abs(Time.realtimeSinceStartup - m_fTimeBecameDownloading) >= 2.0f )
         {
-            PERSISTANTCONTROL.AndroidDebugLog("STATE CHANGE " + m_State + "->" + oldstate);
-            m_State = oldstate;
+            PERSISTANTCONTROL.AndroidDebugLog("STATE CHANGE " + m_State + "->" + newstate);
+            m_State = newstate;
 
             switch (m_State)
             {

@@ -396,7 +396,7 @@ public class CLOWNAROUNDMANAGER_TUTORIAL : MonoBehaviour
 		if (sm_This)
 		{
 			// caluclate scoring
-			float intScore = (float)sm_This.m_HitAreaScoring[hit];
+			float fScore = (float)sm_This.m_HitAreaScoring[hit];
 			switch (type)
 			{
 				case CLOWNTARGET.CLOWNTYPE.WALKER:
@@ -411,25 +411,25 @@ public class CLOWNAROUNDMANAGER_TUTORIAL : MonoBehaviour
 					}
 
 
-					intScore *= sm_This.Levelling.WalkerMultiplier * sm_This.Levelling.LayerMultipliers[(int)layer % 3];
+					fScore *= sm_This.Levelling.WalkerMultiplier * sm_This.Levelling.LayerMultipliers[(int)layer % 3];
 					break;
 				case CLOWNTARGET.CLOWNTYPE.RUNNER:
-					intScore *= sm_This.Levelling.RunnerMultiplier * sm_This.Levelling.LayerMultipliers[(int)layer % 3];
+					fScore *= sm_This.Levelling.RunnerMultiplier * sm_This.Levelling.LayerMultipliers[(int)layer % 3];
 					break;
 				case CLOWNTARGET.CLOWNTYPE.UNICYCLE:
-					intScore *= sm_This.Levelling.UnicycleMultiplier;
+					fScore *= sm_This.Levelling.UnicycleMultiplier;
 					break;
 				case CLOWNTARGET.CLOWNTYPE.TRAPEZE:
-					intScore *= sm_This.Levelling.TrapezeMultiplier;
+					fScore *= sm_This.Levelling.TrapezeMultiplier;
 					break;
 			}
-			uint floatScore = (uint) Mathf.FloorToInt(intScore + 0.5f);
-			sm_This.m_iScore += floatScore;
+			uint iScore = (uint) Mathf.FloorToInt(fScore + 0.5f);
+			sm_This.m_iScore += iScore;
 			if (sm_This.ScorePrefab != null)
 			{
 				// spawn a score popup and sort the text 
 				GameObject hitscore = Instantiate(sm_This.ScorePrefab) as GameObject;
-				hitscore.GetComponentInChildren<SCOREPOPUP>().SetScore(floatScore);
+				hitscore.GetComponentInChildren<SCOREPOPUP>().SetScore(iScore);
 				hitscore.GetComponentInChildren<SCOREPOPUP>().SetOrigin(FRONTENDCONTROLLER.GUICamera.ScreenToWorldPoint(FRONTENDCONTROLLER.SceneCamera.WorldToScreenPoint(pos)));
 			}
 			PERSISTANTCONTROL.ExecuteEvent(LAEVENTTYPE.EVNT_HITCLOWN);
