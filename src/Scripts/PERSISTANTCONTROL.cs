@@ -460,7 +460,7 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 			AndroidDebugLog("OpenFeint Initialisation!");
 			m_OpenFeint.Init(OF_ClientAppName, OF_ProductKey, OF_ProductSecret, OF_ClientAppID);
 		}
-		OPENFAINTIDS.Setup();
+		OPENFEINTIDS.Setup();
 		{
 			m_bIAPSupported=RRInappBillingPluginKit.InitInAppBillingSupport();
 			AndroidDebugLog2("Billing Support Returned "+m_bIAPSupported);
@@ -1407,9 +1407,9 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 			}else {
 				if(m_OpenFeint!=null) {
                     m_OpenFeint.SubmitHighScore((long)result.TotalScore, result.TotalScore.ToString(),
-                        OPENFAINTIDS.GetLeaderboardID(result.Game, result.Difficulty, (result.Level-1)));
+                        OPENFEINTIDS.GetLeaderboardID(result.Game, result.Difficulty, (result.Level-1)));
                     m_OpenFeint.SubmitHighScore((long)GetCurrentTotalScore(), GetCurrentTotalScore().ToString(),
-                        OPENFAINTIDS.GetTotalScoreLeaderboardID());
+                        OPENFEINTIDS.GetTotalScoreLeaderboardID());
 				}
 			}
 		}
@@ -1470,7 +1470,7 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 	
 	public static void RegisterOpenFeintAchievement(ACHIEVEMENTTYPE type) {
 		if(m_OpenFeint != null) {
-			int achievementID = OPENFAINTIDS.GetAchievementID(type);
+			int achievementID = OPENFEINTIDS.GetAchievementID(type);
 			if(achievementID > 0)
 				m_OpenFeint.UnlockAchievement(achievementID);
 		}

@@ -26,7 +26,7 @@ public abstract class Stage : IDisposable
 
 	protected static void Boot()
 	{
-		foreach (System.Type t in new System.Type[] { typeof(OPENFAINTIDS), typeof(GESTURES), typeof(TOUCHVISUALISER) })
+		foreach (System.Type t in new System.Type[] { typeof(OPENFEINTIDS), typeof(GESTURES), typeof(TOUCHVISUALISER) })
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 				if (f.GetValue(null) is IDictionary) ((IDictionary)f.GetValue(null)).Clear();
 		typeof(PERSISTANTCONTROL).GetField("ms_EventReceivers", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);

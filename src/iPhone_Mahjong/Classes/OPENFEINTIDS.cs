@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public static class OPENFAINTIDS
+public static class OPENFEINTIDS
 {
 	static Dictionary<GAMETYPE,long> m_StartIdLookup = new Dictionary<GAMETYPE,long>();
 	static Dictionary<DIFFICULTY, Dictionary<GAMETYPE, Dictionary<int, long>>> m_LeaderboardIDLookup = new Dictionary<
