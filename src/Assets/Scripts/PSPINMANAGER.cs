@@ -103,7 +103,7 @@ public class PSPINMANAGER : MonoBehaviour {
         else
         {
             m_iLevel = 9;
-            m_iDifficuly = (DIFFICULTY)(DIFFICULTY.HARD);
+            m_iDifficuly = DIFFICULTY.HARD;
 
         }
 
@@ -351,8 +351,8 @@ public class PSPINMANAGER : MonoBehaviour {
 	void InitialisePoleSetup()
 	{
 		bool bIsOdd = ((m_iNumPoles&1)==1);
-		int numPoles = (int)m_iNumPoles;
-		int iPoleNum = (int)0;
+		int numPoles = m_iNumPoles;
+		int iPoleNum = 0;
 		GameObject HighDetailPole;
 		Vector3 offset;
 		if(bIsOdd)
@@ -404,7 +404,7 @@ public class PSPINMANAGER : MonoBehaviour {
         GameObject pole = m_goPoles[index];
 		m_bIsPlateOnPole[index] = true;
 		
-		GameObject Plate = (GameObject)pref;
+		GameObject Plate = pref;
 		
 		Plate.transform.parent = null;
 		

@@ -384,8 +384,8 @@ public class HIGHDIVEMANAGER : MonoBehaviour
 						JOHNDOECONTROLLER.SetTimerColour(Color.green);
 		        		trickDone = true;
 					
-						ACTION newAction = (ACTION)(ACTION.TRICK_FSUM+(int)m_TrickList[m_iTrickIdx].StuntType);
-		        		FadeActionFall((ACTION)newAction,0);
+						ACTION newAction = ACTION.TRICK_FSUM+m_TrickList[m_iTrickIdx].StuntType;
+		        		FadeActionFall(newAction,0);
 						m_LastFallAction = newAction;
 				
 						int addedScore = GetCurrentGestureScore();

@@ -726,7 +726,7 @@ public class KNIFETHROWMANAGER : MonoBehaviour
         m_BoardPatterns.CopyTo( tut.m_BoardPatterns, 0 );
         tut.m_iLevel = m_iLevel;
 
-        DestroyImmediate( (KNIFETHROWMANAGER)this );    
+        DestroyImmediate( this );    
     }
     private void UpdateReticule()
     {

@@ -3032,7 +3032,7 @@ public class LADATABASE : LAEVENT_RECEIVER
 		{
 			tabstring("WARNING m_CurrProfile is null");
 		}
-		long headerblockpos = (long)bw.BaseStream.Position;
+		long headerblockpos = bw.BaseStream.Position;
 		BLOCKHEADER header = new BLOCKHEADER ();
 		header.WriteBlank(bw);
 		tabstring("Writing " + type);
@@ -3348,7 +3348,7 @@ public class LADATABASE : LAEVENT_RECEIVER
 		case BLOCKTYPE.PROFILE_LEVEL_UNLOCK:
 			bw.Write((int)m_GameVal);
 			bw.Write((int)m_DiffVal);
-			bw.Write((int)m_LevelVal);
+			bw.Write(m_LevelVal);
 			m_UnlockState = m_CurrProfile.ProfileUnlocks[m_GameVal, m_DiffVal, m_LevelVal];
 			m_UnlockState.Write(bw);
 			tabstring(m_GameVal + ", " + m_DiffVal + ", " + m_LevelVal + ":"); 
@@ -3377,7 +3377,7 @@ public class LADATABASE : LAEVENT_RECEIVER
 			throw new Exception("Unknown Block Type (" + (BLOCKTYPE)header.type + "(" + header.type + "))! Critical error.");
 		}
 		--tabulation;
-		long blockendpos = (long)bw.BaseStream.Position;
+		long blockendpos = bw.BaseStream.Position;
 		header.type = (uint)type;
 		header.block_version = m_BlockVersions[type];
 		header.block_size = (uint)(blockendpos - headerblockpos);

@@ -106,9 +106,9 @@ public class EVENTSELECTOR : MonoBehaviour
 
         // Update the lock/unlock states
         // If this selector has a root or is in a root
-        LOCKABLEITEMROOT ir = (LOCKABLEITEMROOT)gameObject.GetComponentInChildren<LOCKABLEITEMROOT>();
+        LOCKABLEITEMROOT ir = gameObject.GetComponentInChildren<LOCKABLEITEMROOT>();
         if (ir != null || 
-            (ir = (LOCKABLEITEMROOT)gameObject.GetComponent<LOCKABLEITEMROOT>()) != null)
+            (ir = gameObject.GetComponent<LOCKABLEITEMROOT>()) != null)
         {
             ir.ApplyUnlockState();
         }

@@ -5,12 +5,12 @@ public class DRAG_VISUAL : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		ANIMATIONCONTROLLER ac = GetComponentInChildren<ANIMATIONCONTROLLER>();
-		ac.AddAnimationSequence((int)0,new string[] {"anim_GestureDragFade"});
+		ac.AddAnimationSequence(0,new string[] {"anim_GestureDragFade"});
 		ac.AddCallback("anim_GestureDragFade",0.8f,KillNow);
 		TrailRenderer trail = transform.FindChild("FingerPos_Trail").GetComponent<TrailRenderer>();
 		
 		trail.material.renderQueue = transform.FindChild("Mask").renderer.sharedMaterial.renderQueue + 1;
-		((TimedTrailRenderer)transform.FindChild("FingerPos_Trail").GetComponent<TimedTrailRenderer>()).RenderQueue = transform.FindChild("Mask").renderer.sharedMaterial.renderQueue + 1;
+		transform.FindChild("FingerPos_Trail").GetComponent<TimedTrailRenderer>().RenderQueue = transform.FindChild("Mask").renderer.sharedMaterial.renderQueue + 1;
 
 		bStartedPaused =(Time.timeScale!=1.0f);
 		if(bStartedPaused)
@@ -23,7 +23,7 @@ public class DRAG_VISUAL : MonoBehaviour {
 			foreach (TrailRenderer tr in GetComponentsInChildren<TrailRenderer>())
 			{
 				tr.enabled = false;
-				((TimedTrailRenderer)tr.GetComponent<TimedTrailRenderer>()).enabled = true;
+				tr.GetComponent<TimedTrailRenderer>().enabled = true;
 			}
 		}
 		else
@@ -31,7 +31,7 @@ public class DRAG_VISUAL : MonoBehaviour {
 			foreach (TrailRenderer tr in GetComponentsInChildren<TrailRenderer>())
 			{
 				tr.enabled = true;
-				((TimedTrailRenderer)tr.GetComponent<TimedTrailRenderer>()).enabled = false;
+				tr.GetComponent<TimedTrailRenderer>().enabled = false;
 			}
 		}
 	}

@@ -178,7 +178,7 @@ public class JUGGLINGMANAGER_TUTORIAL : MonoBehaviour
 	}
 	void Start()
 	{
-		LevelsPrefab = GameObject.FindGameObjectWithTag("LevelDetails") as GameObject;
+		LevelsPrefab = GameObject.FindGameObjectWithTag("LevelDetails");
         LevelLookUp = LevelsPrefab.GetComponent<JUGGLING_LEVELS>().m_LevelLookUp;
 		m_iLevel = 1;
 		m_iDifficulty = DIFFICULTY.EASY;
@@ -187,7 +187,7 @@ public class JUGGLINGMANAGER_TUTORIAL : MonoBehaviour
 		m_TrickList = LevelLookUp[m_iLevel - 1].TrickDetails[(int)m_iDifficulty].Details;
 		m_iTrickIdx = 0;
 
-		m_ScoreDummy = GameObject.Find("ScoreDummy") as GameObject;
+		m_ScoreDummy = GameObject.Find("ScoreDummy");
 
         GESTUREGUIDECONTROLLER.m_HideOnMinimise = m_iDifficulty == DIFFICULTY.HARD;
 
@@ -355,8 +355,8 @@ public class JUGGLINGMANAGER_TUTORIAL : MonoBehaviour
         m_ScoreMultiplier = 1;
 		m_NumSucccessfullTaps = 0;
 
-		m_Character = GameObject.Find("Juggler_F") as GameObject;
-		m_Balls = GameObject.Find("Juggler_F_Balls") as GameObject;
+		m_Character = GameObject.Find("Juggler_F");
+		m_Balls = GameObject.Find("Juggler_F_Balls");
 		m_BallPfx = m_Balls.GetComponentsInChildren<ParticleEmitter>();
 		SetBallPfxRenderState(false);
 

@@ -235,7 +235,7 @@ public class KNIFETHROWMANAGER_TUTORIAL : MonoBehaviour
 		m_result.ScorePerBonus = LevelsPrefab.GetComponent<KNIFETHROW_LEVELS>().PointsPerBonus;
 		m_result.ScorePerSecond = LevelsPrefab.GetComponent<KNIFETHROW_LEVELS>().PointsPerSecondRemain;
 		
-		GESTURES.SetupDetection((int[])( new int[] { (int)ACTIONGESTURES.ACTION_KNIFETHROW } ) );
+		GESTURES.SetupDetection( new int[] { (int)ACTIONGESTURES.ACTION_KNIFETHROW } );
 		
 		// local access
 		m_iLevel = 0;
@@ -294,7 +294,7 @@ public class KNIFETHROWMANAGER_TUTORIAL : MonoBehaviour
 		m_Reticule = GameObject.Find( "HUD_Reticule" );
 		m_Performer = GameObject.Find( "KnifeThrower_M" );
 
-		m_GUIControllerScript = GetComponent< GUICONTROLLER >() as GUICONTROLLER;
+		m_GUIControllerScript = GetComponent< GUICONTROLLER >();
 			
 		// Character specific
 		//  ' Hand Hold' Keep track of hand positions

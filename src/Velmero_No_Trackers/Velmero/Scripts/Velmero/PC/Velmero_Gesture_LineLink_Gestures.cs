@@ -178,15 +178,15 @@ public class LINELINKGESTURE : GESTUREDETECTION {
 					float d2 = 0;
 					Vector2 interp;
 					if(MYMATH.GetLineLine2D_Intersection(LinkPositions[inter.LineA], LinkPositions[inter.LineA+1], LinkPositions[inter.LineB], LinkPositions[inter.LineB+1], out interp)) {
-						d1 = ((Vector2)interp - LinkPositions[inter.LineA]).magnitude/(LinkPositions[inter.LineA+1] - LinkPositions[inter.LineA]).magnitude;
-						d2 = ((Vector2)interp - LinkPositions[inter.LineB]).magnitude/(LinkPositions[inter.LineB+1] - LinkPositions[inter.LineB]).magnitude;
+						d1 = (interp - LinkPositions[inter.LineA]).magnitude/(LinkPositions[inter.LineA+1] - LinkPositions[inter.LineA]).magnitude;
+						d2 = (interp - LinkPositions[inter.LineB]).magnitude/(LinkPositions[inter.LineB+1] - LinkPositions[inter.LineB]).magnitude;
 						bIntersect = d1 > fIntersectionDist && d1 < 1-fIntersectionDist && d2 > fIntersectionDist && d2 < 1-fIntersectionDist;
 						if(!bIntersect) {
 							Vector2 offset = new Vector2(m_ID-2000, 0);
 							Debug.DrawLine(LinkPositions[inter.LineA]+offset, LinkPositions[inter.LineA+1]+offset, Color.blue, 5.0f);
-							Debug.DrawLine(LinkPositions[inter.LineA]+offset, (Vector2)interp+offset, Color.cyan, 5.0f);
+							Debug.DrawLine(LinkPositions[inter.LineA]+offset, interp+offset, Color.cyan, 5.0f);
 							Debug.DrawLine(LinkPositions[inter.LineB]+offset, LinkPositions[inter.LineB+1]+offset, Color.green, 5.0f);
-							Debug.DrawLine(LinkPositions[inter.LineB]+offset, (Vector2)interp+offset, Color.yellow, 5.0f);
+							Debug.DrawLine(LinkPositions[inter.LineB]+offset, interp+offset, Color.yellow, 5.0f);
 						}
 					}
 					if(bIntersect == true) {
