@@ -416,10 +416,9 @@ public class PSPINMANAGER_TUTORIAL : MonoBehaviour
     /// <returns></returns>
     public bool IsPlateOnPole(int iPoleID)
     {
-        bool bSpinning = true;
         if (iPoleID < -3 || iPoleID > 3) { return false; }
         int iPoleIndex = 3 - iPoleID;
-        return m_bIsPlateOnPole[iPoleIndex] == bSpinning;
+        return m_bIsPlateOnPole[iPoleIndex];
     }
 
     /// <summary>

@@ -1558,8 +1558,7 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 	/// The game to check.
 	/// </param>
 	public static bool RequestGameAccess(GAMETYPE gt) {
-		int val=RequestGameStatus(gt);
-		return val==3;
+		return RequestGameStatus(gt)==3;
 	}
 	public static bool IsGameDataCached(GAMETYPE gt) {
 		return m_AssetLoader.IsCached(gt);

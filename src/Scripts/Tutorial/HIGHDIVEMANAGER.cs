@@ -846,8 +846,7 @@ public class HIGHDIVEMANAGER : MonoBehaviour
 		float fTimeToComplete = Time.time - m_fGestureTimer;
 		float fminusBonusPerSec = 1.0f - (Mathf.Clamp01(fTimeToComplete / fTimeFromBeginningToEndOfSeq));
 
-		int iResult = Mathf.CeilToInt(m_TrickList[m_iTrickIdx].ScoreOnSuccess * 0.2f * fminusBonusPerSec);
-		return iResult;
+		return Mathf.CeilToInt(m_TrickList[m_iTrickIdx].ScoreOnSuccess * 0.2f * fminusBonusPerSec);
 	}
 
 	bool m_HasTap = false;

@@ -336,8 +336,7 @@ public class ANIMATIONWRAPPER : MonoBehaviour
 
     public void SyncWith(ANIMATIONWRAPPER other)
     {
-        float fTime = other.GetCurrentAnimationTime();
-        SetCurrentAnimationTime(fTime);
+        SetCurrentAnimationTime(other.GetCurrentAnimationTime());
     }
 
     public bool AnimationWrapperReady = false;

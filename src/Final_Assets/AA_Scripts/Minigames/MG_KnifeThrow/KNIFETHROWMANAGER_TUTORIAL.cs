@@ -837,9 +837,7 @@ public class KNIFETHROWMANAGER_TUTORIAL : MonoBehaviour
 		}
 			
 		float Magnitude = ( m_StartAcc - PERSISTANTCONTROL.AccelerometerFiltered ).magnitude;
-		bool bCondition = m_AccelerometerTestThreshold <= Magnitude;		
-		
-		return bCondition;
+		return m_AccelerometerTestThreshold <= Magnitude;
 	}
 	bool ThrowTestComplete()
 	{
