@@ -12,12 +12,12 @@ public class JOHNDOECONTROLLER : MonoBehaviour {
     static void Init()
     {
         float framerate = 30.0f;
-        m_SequenceLengths.Add(2004, 90.0f / framerate);
-        m_SequenceLengths.Add(2005, 90.0f / framerate);
-        m_SequenceLengths.Add(2002, 120.0f / framerate);
-        m_SequenceLengths.Add(2001, 99.0f / framerate);
-        m_SequenceLengths.Add(2006, 90.0f / framerate);
-        m_SequenceLengths.Add(2003, 105.0f / framerate);
+        m_SequenceLengths.Add((int)GESTUREDETECTORID.GESTURE_TABLE, 90.0f / framerate);
+        m_SequenceLengths.Add((int)GESTUREDETECTORID.GESTURE_U, 90.0f / framerate);
+        m_SequenceLengths.Add((int)GESTUREDETECTORID.GESTURE_SQUARE, 120.0f / framerate);
+        m_SequenceLengths.Add((int)GESTUREDETECTORID.GESTURE_TRIANGLE, 99.0f / framerate);
+        m_SequenceLengths.Add((int)GESTUREDETECTORID.GESTURE_Z, 90.0f / framerate);
+        m_SequenceLengths.Add((int)GESTUREDETECTORID.GESTURE_SPIRAL, 105.0f / framerate);
 
         m_Initialised = true;
     }

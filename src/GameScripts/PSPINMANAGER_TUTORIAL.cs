@@ -487,12 +487,12 @@ public class PSPINMANAGER_TUTORIAL : MonoBehaviour
         { 
             m_fSpinAnimSpeed = Mathf.Lerp(m_fSpinAnimSpeed, 1f + value * 3f, 0.1f);
 
-            m_Performer.animation[m_Performer.PerformerAnimClips[10]].speed = m_fSpinAnimSpeed;
+            m_Performer.animation[m_Performer.PerformerAnimClips[(int)PERFORMER.ACTION.SPINPOLE]].speed = m_fSpinAnimSpeed;
             
             GameObject pole = GetPoleAt(m_Performer.PerformerPosition);
-            if (pole != null && m_Performer.PoleAnimClips[10] != "None")
+            if (pole != null && m_Performer.PoleAnimClips[(int)PERFORMER.ACTION.SPINPOLE] != "None")
             {
-                pole.animation[m_Performer.PoleAnimClips[10]].speed = m_fSpinAnimSpeed;
+                pole.animation[m_Performer.PoleAnimClips[(int)PERFORMER.ACTION.SPINPOLE]].speed = m_fSpinAnimSpeed;
             }
         }
     }

@@ -129,22 +129,22 @@ public class PERFORMER : MonoBehaviour
 		m_RightHandBone = GameObject.Find("Point_PlatePos");
 		m_HoldingPlate = null;
 		
-		animation[PerformerAnimClips[2]].speed = m_SideStepSpeed;
-		animation[PerformerAnimClips[3]].speed = m_SideStepSpeed;
+		animation[PerformerAnimClips[(int)ACTION.STEPRIGHT]].speed = m_SideStepSpeed;
+		animation[PerformerAnimClips[(int)ACTION.STEPLEFT]].speed = m_SideStepSpeed;
 		
-		animation[PerformerAnimClips[12]].speed = m_RunSpeed;
-		animation[PerformerAnimClips[13]].speed = m_RunSpeed;
-		animation[PerformerAnimClips[14]].speed = m_RunSpeed;
-		animation[PerformerAnimClips[15]].speed = m_RunSpeed;
-		animation[PerformerAnimClips[16]].speed = m_RunSpeed;
-		animation[PerformerAnimClips[17]].speed = m_RunSpeed;
+		animation[PerformerAnimClips[(int)ACTION.TURNRIGHT_1M_I2S]].speed = m_RunSpeed;
+		animation[PerformerAnimClips[(int)ACTION.TURNLEFT_1M_I2S]].speed = m_RunSpeed;
+		animation[PerformerAnimClips[(int)ACTION.TURNRIGHT_1M_S2I]].speed = m_RunSpeed;
+		animation[PerformerAnimClips[(int)ACTION.TURNLEFT_1M_S2I]].speed = m_RunSpeed;
+		animation[PerformerAnimClips[(int)ACTION.SPRINTLOOP_2M]].speed = m_RunSpeed;
+		animation[PerformerAnimClips[(int)ACTION.SPRINTLOOP_1M]].speed = m_RunSpeed;
 		
-		animation[PerformerAnimClips[4]].speed = m_GrabStepSpeed;
-		animation[PerformerAnimClips[5]].speed = m_GrabStepSpeed;
-		animation[PerformerAnimClips[7]].speed = m_GrabStepSpeed;
-		animation[PerformerAnimClips[8]].speed = m_GrabStepSpeed;
-		animation[PerformerAnimClips[9]].speed = m_GrabStepSpeed;
-		animation[PerformerAnimClips[11]].speed = m_GrabStepSpeed;
+		animation[PerformerAnimClips[(int)ACTION.PICKUP]].speed = m_GrabStepSpeed;
+		animation[PerformerAnimClips[(int)ACTION.GRABPOLEPLACING]].speed = m_GrabStepSpeed;
+		animation[PerformerAnimClips[(int)ACTION.PLACEPLATE]].speed = m_GrabStepSpeed;
+		animation[PerformerAnimClips[(int)ACTION.ENDPLACEPLATE]].speed = m_GrabStepSpeed;
+		animation[PerformerAnimClips[(int)ACTION.GRABPOLESPINNING]].speed = m_GrabStepSpeed;
+		animation[PerformerAnimClips[(int)ACTION.ENDGRABPOLE]].speed = m_GrabStepSpeed;
 		
 		Reset();		
 	}
@@ -200,7 +200,7 @@ public class PERFORMER : MonoBehaviour
 			m_TutorialManagerScript = m_Manager.GetComponent<PSPINMANAGER_TUTORIAL>();	
 		}
 		// to allow plate to spawn on hand during anim
-		if(animation.IsPlaying(PerformerAnimClips[4]))
+		if(animation.IsPlaying(PerformerAnimClips[(int)ACTION.PICKUP]))
 		{
 			m_fAnimationTimer += Time.deltaTime;
 			if(m_fAnimationTimer >= m_PickupAnimTime/m_GrabStepSpeed && !m_bIsCarryingAPlate)
@@ -223,11 +223,11 @@ public class PERFORMER : MonoBehaviour
 				//do stepping
 				if(m_iPositionsToTravel < 2)
 				{
-					FadeAction((ACTION)(m_bTravLeft?3:2));
+					FadeAction(m_bTravLeft?ACTION.STEPLEFT:ACTION.STEPRIGHT);
 				}
 				else
 				{ 
-					FadeAction((ACTION)(m_bTravLeft?13:12));
+					FadeAction(m_bTravLeft?ACTION.TURNLEFT_1M_I2S:ACTION.TURNRIGHT_1M_I2S);
 				}
 			}
 			else
@@ -266,14 +266,14 @@ public class PERFORMER : MonoBehaviour
 				else
 				if(!IsCarryingAPlate && (m_ManagerScript?m_ManagerScript.IsPoleActive(m_iPerformerPosition):m_TutorialManagerScript.IsPoleActive(m_iPerformerPosition)) && (m_ManagerScript?m_ManagerScript.IsPlateOnPole(m_iPerformerPosition):m_TutorialManagerScript.IsPlateOnPole(m_iPerformerPosition)) && (m_ManagerScript?m_ManagerScript.IsPlayerSpinning():m_TutorialManagerScript.IsPlayerSpinning()) && (m_CurrentAction != ACTION.SPINPOLE && m_CurrentAction != ACTION.GRABPOLESPINNING))
 				{
-					animation[PerformerAnimClips[10]].speed = 1.0f;
+					animation[PerformerAnimClips[(int)ACTION.SPINPOLE]].speed = 1.0f;
 					FadeAction(ACTION.GRABPOLESPINNING,0.25f);
 					m_fAnimationTimer = 0;					
 				}
 				else
 				if(m_CurrentAction == ACTION.SPINPOLE && (!(m_ManagerScript?m_ManagerScript.IsPlayerSpinning():m_TutorialManagerScript.IsPlayerSpinning()) || !(m_ManagerScript?m_ManagerScript.IsPlateOnPole(m_iPerformerPosition):m_TutorialManagerScript.IsPlateOnPole(m_iPerformerPosition)) ))
 				{
-					animation[PerformerAnimClips[10]].speed = 1.0f;
+					animation[PerformerAnimClips[(int)ACTION.SPINPOLE]].speed = 1.0f;
 					FadeAction(ACTION.IDLE,0.25f);
 					m_fAnimationTimer = 0;					
 				}
@@ -515,7 +515,7 @@ public class PERFORMER : MonoBehaviour
 				--m_iPositionsToTravel;
 				if(m_iPositionsToTravel == 1)
 				{
-					FadeAction((ACTION)(NegativeScale?15:14));
+					FadeAction(NegativeScale?ACTION.TURNLEFT_1M_S2I:ACTION.TURNRIGHT_1M_S2I);
 				}
 				else
 				if(m_iPositionsToTravel == 2)
@@ -547,7 +547,7 @@ public class PERFORMER : MonoBehaviour
 				--m_iPositionsToTravel;
 				if(m_iPositionsToTravel == 1)
 				{
-					FadeAction((ACTION)(NegativeScale?14:15));
+					FadeAction(NegativeScale?ACTION.TURNRIGHT_1M_S2I:ACTION.TURNLEFT_1M_S2I);
 				}
 				else
 				if(m_iPositionsToTravel == 2)

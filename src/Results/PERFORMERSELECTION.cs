@@ -25,7 +25,7 @@ public class PERFORMERSELECTION : MonoBehaviour
 		FINAL_FIRST_BAD = 500
 	}
 
-	private const int NUMPERFORMERS = 7;
+	private const int NUMPERFORMERS = (int)PERFORMERTYPE.NUM_PERFORMERS;
 
 	static GameObject[] m_Performers = new GameObject[NUMPERFORMERS];
 	static ANIMATIONCONTROLLER[] m_AnimControllers = new ANIMATIONCONTROLLER[NUMPERFORMERS];
@@ -75,8 +75,8 @@ public class PERFORMERSELECTION : MonoBehaviour
 
 	void PlayIdleNow(GameObject perf)
 	{
-		perf.GetComponent< ANIMATIONCONTROLLER >().PlayNow_StopAllLayers(0.0f, 10002);
-		perf.GetComponent< ANIMATIONCONTROLLER >().DefaultSequence = 10002;
+		perf.GetComponent< ANIMATIONCONTROLLER >().PlayNow_StopAllLayers(0.0f, (int)INSPECTORSEQUENCEID.MENU_IDLE);
+		perf.GetComponent< ANIMATIONCONTROLLER >().DefaultSequence = (int)INSPECTORSEQUENCEID.MENU_IDLE;
 	}
 
 	// Use this for initialization, after PERSISTANTCONTROL has already awakened (so don't Awake()) for now.
@@ -119,7 +119,7 @@ public class PERFORMERSELECTION : MonoBehaviour
 		}
 
 		// All but the final transition anim will re-enable this performer... gotta do it manually for him
-		foreach (INSPECTORSEQUENCE seq in m_AnimControllers[1].InspectorSequences)
+		foreach (INSPECTORSEQUENCE seq in m_AnimControllers[(int)PERFORMERTYPE.RINGMASTER].InspectorSequences)
 		{
 			if (seq.ID == INSPECTORSEQUENCEID.MENU_ENTER)
 			{
@@ -127,7 +127,7 @@ public class PERFORMERSELECTION : MonoBehaviour
 			}
 		}
 
-		m_AnimControllers[1].AddCallback(strEnterSeq, m_AnimControllers[1].animation[ strEnterSeq ].length, PlayIdleNow);
+		m_AnimControllers[(int)PERFORMERTYPE.RINGMASTER].AddCallback(strEnterSeq, m_AnimControllers[(int)PERFORMERTYPE.RINGMASTER].animation[ strEnterSeq ].length, PlayIdleNow);
 
 		foreach (GAMETYPE gameType in GAMEIMPLEMENTATIONLIST.ImplementedGames)
 		{
@@ -177,7 +177,7 @@ public class PERFORMERSELECTION : MonoBehaviour
 		{
 			if ((int)m_CurrentPerformer < NUMPERFORMERS && m_AnimControllers[(int)m_CurrentPerformer] != null)
 			{
-				m_AnimControllers[(int)m_CurrentPerformer].PlayNow_EmptyQueue(1, 0.25f, 10001); // exit
+				m_AnimControllers[(int)m_CurrentPerformer].PlayNow_EmptyQueue(1, 0.25f, (int)INSPECTORSEQUENCEID.MENU_EXIT); // exit
 			}
 
 			m_CurrentPerformer = perf;
@@ -186,9 +186,9 @@ public class PERFORMERSELECTION : MonoBehaviour
 			{
 				m_Performers[(int)m_CurrentPerformer].SetActiveRecursively(true);
 				m_Performers[(int)m_CurrentPerformer].transform.localPosition = Vector3.zero;
-				m_AnimControllers[(int)m_CurrentPerformer].PlayNow_EmptyQueue(1, 10000); // enter
-				m_AnimControllers[(int)m_CurrentPerformer].PlayNow_EmptyQueue(0, 10002); // idle
-				m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = 10002;
+				m_AnimControllers[(int)m_CurrentPerformer].PlayNow_EmptyQueue(1, (int)INSPECTORSEQUENCEID.MENU_ENTER); // enter
+				m_AnimControllers[(int)m_CurrentPerformer].PlayNow_EmptyQueue(0, (int)INSPECTORSEQUENCEID.MENU_IDLE); // idle
+				m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = (int)INSPECTORSEQUENCEID.MENU_IDLE;
 			}
 		}
 	}
@@ -236,7 +236,7 @@ public class PERFORMERSELECTION : MonoBehaviour
 			m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = (int)INSTRLASTANIM.FINAL_FIRST + iStep;
 			if (!m_AnimControllers[(int)m_CurrentPerformer].HasAnimationID((int)INSTRLASTANIM.FINAL_FIRST + iStep))
 			{
-				m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = 10002;
+				m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = (int)INSPECTORSEQUENCEID.MENU_IDLE;
 			}
 		}
 	}
@@ -248,7 +248,7 @@ public class PERFORMERSELECTION : MonoBehaviour
 			m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = (int)INSTRLASTANIM.FINAL_FIRST + iStep;
 			if (!m_AnimControllers[(int)m_CurrentPerformer].HasAnimationID((int)INSTRLASTANIM.FINAL_FIRST + iStep))
 			{
-				m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = 10002;
+				m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = (int)INSPECTORSEQUENCEID.MENU_IDLE;
 			}
 		}
 	}
@@ -264,7 +264,7 @@ public class PERFORMERSELECTION : MonoBehaviour
 			m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = nSeqFinal;
 			if (!m_AnimControllers[(int)m_CurrentPerformer].HasAnimationID(nSeqFinal))
 			{
-				m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = 10002;
+				m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = (int)INSPECTORSEQUENCEID.MENU_IDLE;
 			}
 		}
 	}
@@ -276,13 +276,13 @@ public class PERFORMERSELECTION : MonoBehaviour
 			// idle
 			if (bNow)
 			{
-				m_AnimControllers[(int)m_CurrentPerformer].PlayNow_EmptyQueue(0, 0.25f, 10002);
+				m_AnimControllers[(int)m_CurrentPerformer].PlayNow_EmptyQueue(0, 0.25f, (int)INSPECTORSEQUENCEID.MENU_IDLE);
 			}
 			else
 			{
-				m_AnimControllers[(int)m_CurrentPerformer].QueueAtEnd(0, 10002);
+				m_AnimControllers[(int)m_CurrentPerformer].QueueAtEnd(0, (int)INSPECTORSEQUENCEID.MENU_IDLE);
 			}
-			m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = 10002;
+			m_AnimControllers[(int)m_CurrentPerformer].DefaultSequence = (int)INSPECTORSEQUENCEID.MENU_IDLE;
 		}
 	}
 

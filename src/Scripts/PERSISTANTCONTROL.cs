@@ -1505,7 +1505,7 @@ public class PERSISTANTCONTROL : MonoBehaviour {
             m_AppStart = DateTime.Now;
 		}
 	}
-	private static DateTime[] m_GameStarts = new DateTime[10];
+	private static DateTime[] m_GameStarts = new DateTime[(int)GAMETYPE.GAME_NUMGAMES];
 	#endregion PERSISTANT_RECORDDATA
 	
 	//=========================================================

@@ -18,7 +18,7 @@ public class INSTANTIATEPLANEOF : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
     {
-        NumAchievements = 152;
+        NumAchievements = (int)ACHIEVEMENTTYPE.ACHVMNT_NUMACHIEVEMENTS;
         if (TopLeft && BottomRight && Prefab && DoNow)
         {
             nCols = Mathf.Clamp(nCols, 0, 20);

@@ -278,7 +278,7 @@ public class TIGERMANAGER_TUTORIAL : MonoBehaviour
 		
 		if(m_TrickPodium != null && GESTURES.IsComplete((int)m_TrickList[m_CurrentTrick].RequiredMovement))
 		{
-			m_TrickPodium.GetComponent<PODIUM>().GetTiger().PerformTrick((TIGER.TIGERSEQUENCES)(10 + m_TrickList[m_CurrentTrick].StuntType), m_TrickList[m_CurrentTrick].ScoreOnSuccess);
+			m_TrickPodium.GetComponent<PODIUM>().GetTiger().PerformTrick(TIGER.TIGERSEQUENCES.TRICK_FIRST + m_TrickList[m_CurrentTrick].StuntType, m_TrickList[m_CurrentTrick].ScoreOnSuccess);
 			m_Trainer.GetComponent<TIGERTRAINER>().DoWhip();
 
 			m_CurrentTrick = (m_CurrentTrick + 1) % m_TrickList.Length;

@@ -241,7 +241,7 @@ public class TIGERMANAGER : MonoBehaviour
 				TIGER t = m_TrickPodium.GetComponent<PODIUM>().GetTiger();
 				if(t.IsWaitingForTrick())
 				{
-					m_TrickPodium.GetComponent<PODIUM>().GetTiger().PerformTrick((TIGER.TIGERSEQUENCES)(10+m_TrickList[m_CurrentTrick].StuntType), m_TrickList[m_CurrentTrick].ScoreOnSuccess);
+					m_TrickPodium.GetComponent<PODIUM>().GetTiger().PerformTrick(TIGER.TIGERSEQUENCES.TRICK_FIRST+m_TrickList[m_CurrentTrick].StuntType, m_TrickList[m_CurrentTrick].ScoreOnSuccess);
 					m_Trainer.GetComponent<TIGERTRAINER>().DoWhip();
 					m_CurrentTrick = (m_CurrentTrick+1)%m_TrickList.Length;
 					m_TrickPodium = null;
@@ -263,7 +263,7 @@ public class TIGERMANAGER : MonoBehaviour
 					TIGER t = m_QueuedTricks.Peek().GetComponent<PODIUM>().GetTiger();
 					if(t.IsWaitingForTrick())
 					{
-						m_TrickPodium.GetComponent<PODIUM>().GetTiger().PerformTrick((TIGER.TIGERSEQUENCES)(10+m_TrickList[m_CurrentTrick].StuntType), m_TrickList[m_CurrentTrick].ScoreOnSuccess);
+						m_TrickPodium.GetComponent<PODIUM>().GetTiger().PerformTrick(TIGER.TIGERSEQUENCES.TRICK_FIRST+m_TrickList[m_CurrentTrick].StuntType, m_TrickList[m_CurrentTrick].ScoreOnSuccess);
 						m_Trainer.GetComponent<TIGERTRAINER>().DoWhip();
 						m_CurrentTrick = (m_CurrentTrick+1)%m_TrickList.Length;
 						m_TrickPodium = null;

@@ -398,7 +398,7 @@ public class JUGGLINGMANAGER : MonoBehaviour
             {
                 ACTION_SWITCH ActionSwitch = AnimStep.m_ActionSwitch[iKeyCount];
                 
-                if (m_TrickList.Length > 0 && (int)ActionSwitch.m_Action == 4 + m_TrickList[m_iTrickIdx].StuntType || ActionSwitch.m_Action == ACTION.DROP_BALLS) 
+                if (m_TrickList.Length > 0 && (int)ActionSwitch.m_Action == (int)ACTION.UNDER_LEGS + m_TrickList[m_iTrickIdx].StuntType || ActionSwitch.m_Action == ACTION.DROP_BALLS) 
                 {
                     if (TestForGesture(ActionSwitch.m_Gesture) || ((ActionSwitch.m_bOnEmptyPowerLevel && m_bPowerGuageEmpty)))
                     {
@@ -912,7 +912,7 @@ public class JUGGLINGMANAGER : MonoBehaviour
         Actions[0] = new ACTION_SWITCH(KeyCode.D, (TRICKGESTURE)(-1), false, ACTION.DROP_BALLS, true);
         for (int iFor = 1; iFor < TrickCount + 1; iFor++)
         {
-            Actions[iFor] = new ACTION_SWITCH(KeyCode.Alpha1, m_TrickList[iFor-1].RequiredMovement, true, (ACTION)(4 + m_TrickList[iFor - 1].StuntType));
+            Actions[iFor] = new ACTION_SWITCH(KeyCode.Alpha1, m_TrickList[iFor-1].RequiredMovement, true, (ACTION)((int)ACTION.UNDER_LEGS + m_TrickList[iFor - 1].StuntType));
         }
 
         return Actions;

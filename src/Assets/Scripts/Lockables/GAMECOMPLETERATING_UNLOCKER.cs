@@ -4,7 +4,7 @@ public class GAMECOMPLETERATING_UNLOCKER : UNLOCKER
 {	
 	public GAMECOMPLETERATING_UNLOCKER( GAMETYPE gt, int nStars)
 	{
-		for( DIFFICULTY diff=DIFFICULTY.EASY; (int)diff<3; diff++)
+		for( DIFFICULTY diff=DIFFICULTY.EASY; diff<DIFFICULTY.NUM_DIFFICULTIES; diff++)
 		{
 		    for( int level=1; level<11; level++)
 		    {
@@ -22,5 +22,5 @@ public class GAMECOMPLETERATING_UNLOCKER : UNLOCKER
 		return true;
 	}
 	
-	private LEVELRATING_UNLOCKER[,] LevelLocks = new LEVELRATING_UNLOCKER[3,10];
+	private LEVELRATING_UNLOCKER[,] LevelLocks = new LEVELRATING_UNLOCKER[(int)DIFFICULTY.NUM_DIFFICULTIES,10];
 }

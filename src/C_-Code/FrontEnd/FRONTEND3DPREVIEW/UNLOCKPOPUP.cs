@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class UNLOCKPOPUP : MonoBehaviour
 {
-    private GameObject[] m_Posters = new GameObject[10];
-    private GameObject[] m_DiffStars = new GameObject[3];
+    private GameObject[] m_Posters = new GameObject[(int)GAMETYPE.GAME_NUMGAMES];
+    private GameObject[] m_DiffStars = new GameObject[(int)DIFFICULTY.NUM_DIFFICULTIES];
     private GameObject[] m_LevelCards = new GameObject[10];
 
     private TextMesh m_TextMesh1;

@@ -125,7 +125,7 @@ public class PIESCRIPT : MonoBehaviour {
 		
 		AUDIOPLAYER.KillOneShot(m_MyWhistle);
 		
-		AUDIOPLAYER.PlayOneShotSound((AUDIOPLAYER.SOUNDTYPE)(17+Random.Range(0, 3)));
+		AUDIOPLAYER.PlayOneShotSound(AUDIOPLAYER.SOUNDTYPE.CA_PIESPLAT1+Random.Range(0, 3));
 		
 		Destroy(gameObject);
 	}

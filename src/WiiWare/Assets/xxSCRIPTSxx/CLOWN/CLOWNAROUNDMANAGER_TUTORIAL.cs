@@ -401,7 +401,7 @@ public class CLOWNAROUNDMANAGER_TUTORIAL : MonoBehaviour
 			{
 				case CLOWNTARGET.CLOWNTYPE.WALKER:
 					// count hits on foreground and background walkers
-					if ((int)layer == 0)
+					if (layer == CA_TARGET.STARTPOS.LEFT_LAYER1)
 					{
 						m_iNumForeGroundWalkersHit++;
 					}

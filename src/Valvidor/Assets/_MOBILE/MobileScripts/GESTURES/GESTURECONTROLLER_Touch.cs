@@ -95,43 +95,43 @@ public class GESTURES : MonoBehaviour
     private void SetupDetectorLookup()
     {
         // TRIANGLE
-        m_DetectorLookup.Add(0, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TriDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.TRIANGLE, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TriDtctr));
         // SQUARE
-        m_DetectorLookup.Add(1, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SqrDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.SQUARE, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SqrDtctr));
         // SPIRAL
-        m_DetectorLookup.Add(2, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SpiDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.SPIRAL, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SpiDtctr));
         // TABLE
-        m_DetectorLookup.Add(3, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TabDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.TABLE, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TabDtctr));
         // U OF TABLE
-        m_DetectorLookup.Add(4, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_UDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.U, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_UDtctr));
         // Z Gesture
-        m_DetectorLookup.Add(5, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_ZDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.Z, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_ZDtctr));
 
         // Triangle to square
-        m_DetectorLookup.Add(6, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TriDtctr, m_SqrDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.TRIANGLE_SQUARE, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TriDtctr, m_SqrDtctr));
         // Square to spiral
-        m_DetectorLookup.Add(7, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SqrDtctr, m_SpiDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.SQUARE_SPIRAL, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SqrDtctr, m_SpiDtctr));
         // Spiral to Table
-        m_DetectorLookup.Add(8, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SpiDtctr, m_TabDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.SPIRAL_TABLE, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SpiDtctr, m_TabDtctr));
         // Table to u
-        m_DetectorLookup.Add(9, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TabDtctr, m_UDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.TABLE_U, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TabDtctr, m_UDtctr));
         // u to z
-        m_DetectorLookup.Add(10, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_UDtctr, m_ZDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.U_Z, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_UDtctr, m_ZDtctr));
         // z to triangle
-        m_DetectorLookup.Add(11, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_ZDtctr, m_TriDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.Z_TRIANGLE, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_ZDtctr, m_TriDtctr));
 
         // Triangle to square to spiral
-        m_DetectorLookup.Add(12, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TriDtctr, m_SqrDtctr, m_SpiDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.TRIANGLE_SQUARE_SPIRAL, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TriDtctr, m_SqrDtctr, m_SpiDtctr));
         // Square to spiral to Table
-        m_DetectorLookup.Add(13, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SqrDtctr, m_SpiDtctr, m_TabDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.SQUARE_SPIRAL_TABLE, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SqrDtctr, m_SpiDtctr, m_TabDtctr));
         // Spiral to Table to u
-        m_DetectorLookup.Add(14, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SpiDtctr, m_TabDtctr, m_UDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.SPIRAL_TABLE_U, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_SpiDtctr, m_TabDtctr, m_UDtctr));
         // Table to u to z
-        m_DetectorLookup.Add(15, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TabDtctr, m_UDtctr, m_ZDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.TABLE_U_Z, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_TabDtctr, m_UDtctr, m_ZDtctr));
         // u to z to triangle
-        m_DetectorLookup.Add(16, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_UDtctr, m_ZDtctr, m_TriDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.U_Z_TRIANGLE, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_UDtctr, m_ZDtctr, m_TriDtctr));
         // z to triangle to square
-        m_DetectorLookup.Add(17, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_ZDtctr, m_TriDtctr, m_SqrDtctr));
+        m_DetectorLookup.Add((int)TRICKGESTURE.Z_TRIANGLE_SQUARE, (List<GESTUREDETECTION>)CollateList<GESTUREDETECTION>(m_ZDtctr, m_TriDtctr, m_SqrDtctr));
 
 
         // TRICKS

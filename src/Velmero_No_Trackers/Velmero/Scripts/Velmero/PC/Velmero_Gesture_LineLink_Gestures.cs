@@ -114,11 +114,11 @@ public class LINELINKGESTURE : GESTUREDETECTION {
 		case LINKSTATE.TRAVELLING:
 			Status = StillTravelling();
 			if(Status == 2) {
-				Vector2 offset = new Vector2(m_ID-2000, 0);
+				Vector2 offset = new Vector2(m_ID-(int)GESTUREDETECTORID.GESTURE_NONE, 0);
 				Debug.DrawLine(LinkPositions[CurrentLink]+offset, LinkPositions[CurrentLink+1]+offset, Color.red, 5.0f);
 				m_State = LINKSTATE.FAILED;
 			} else if(Status == 1) {
-				Vector2 offset = new Vector2(m_ID-2000, 0);
+				Vector2 offset = new Vector2(m_ID-(int)GESTUREDETECTORID.GESTURE_NONE, 0);
 				Debug.DrawLine(LinkPositions[CurrentLink]+offset, LinkPositions[CurrentLink+1]+offset, Color.magenta, 5.0f);
 				CurrentLink++;
 				if(CurrentLink < m_LinkStages.Count) {
@@ -182,7 +182,7 @@ public class LINELINKGESTURE : GESTUREDETECTION {
 						d2 = (interp - LinkPositions[inter.LineB]).magnitude/(LinkPositions[inter.LineB+1] - LinkPositions[inter.LineB]).magnitude;
 						bIntersect = d1 > fIntersectionDist && d1 < 1-fIntersectionDist && d2 > fIntersectionDist && d2 < 1-fIntersectionDist;
 						if(!bIntersect) {
-							Vector2 offset = new Vector2(m_ID-2000, 0);
+							Vector2 offset = new Vector2(m_ID-(int)GESTUREDETECTORID.GESTURE_NONE, 0);
 							Debug.DrawLine(LinkPositions[inter.LineA]+offset, LinkPositions[inter.LineA+1]+offset, Color.blue, 5.0f);
 							Debug.DrawLine(LinkPositions[inter.LineA]+offset, interp+offset, Color.cyan, 5.0f);
 							Debug.DrawLine(LinkPositions[inter.LineB]+offset, LinkPositions[inter.LineB+1]+offset, Color.green, 5.0f);
@@ -250,7 +250,7 @@ public class LINELINKGESTURE : GESTUREDETECTION {
 [System.Serializable]
 public class TRIANGLEGESTURE : LINELINKGESTURE {
 	public TRIANGLEGESTURE() {
-		m_ID = 2001;
+		m_ID = (int)GESTUREDETECTORID.GESTURE_TRIANGLE;
 		m_LinkStages = new List<LINKDIRECTION>();
 		m_LinkStages.Add(LINKDIRECTION.SOUTHWEST);
 		m_LinkStages.Add(LINKDIRECTION.EAST);
@@ -269,7 +269,7 @@ public class TRIANGLEGESTURE : LINELINKGESTURE {
 [System.Serializable]
 public class SQUAREGESTURE : LINELINKGESTURE {
 	public SQUAREGESTURE() {
-		m_ID = 2002;
+		m_ID = (int)GESTUREDETECTORID.GESTURE_SQUARE;
 		m_LinkStages = new List<LINKDIRECTION>();
 		m_LinkStages.Add(LINKDIRECTION.EAST);
 		m_LinkStages.Add(LINKDIRECTION.SOUTH);
@@ -290,7 +290,7 @@ public class SQUAREGESTURE : LINELINKGESTURE {
 [System.Serializable]
 public class TABLEGESTURE : LINELINKGESTURE {
 	public TABLEGESTURE() {
-		m_ID = 2004;
+		m_ID = (int)GESTUREDETECTORID.GESTURE_TABLE;
 		m_LinkStages = new List<LINKDIRECTION>();
 		m_LinkStages.Add(LINKDIRECTION.NORTHEAST);
 		m_LinkStages.Add(LINKDIRECTION.WEST);
@@ -310,7 +310,7 @@ public class TABLEGESTURE : LINELINKGESTURE {
 [System.Serializable]
 public class ZGESTURE : LINELINKGESTURE {
 	public ZGESTURE() {
-		m_ID = 2006;
+		m_ID = (int)GESTUREDETECTORID.GESTURE_Z;
 		m_LinkStages = new List<LINKDIRECTION>();
 		m_LinkStages.Add(LINKDIRECTION.EAST);
 		m_LinkStages.Add(LINKDIRECTION.SOUTHWEST);
@@ -324,7 +324,7 @@ public class ZGESTURE : LINELINKGESTURE {
 [System.Serializable]
 public class UPSWIPE : LINELINKGESTURE {
 	public UPSWIPE() {
-		m_ID = 2008;
+		m_ID = (int)GESTUREDETECTORID.GESTURE_SWIPEUP;
 		m_LinkStages = new List<LINKDIRECTION>();
 		m_LinkStages.Add(LINKDIRECTION.NORTH);
 	}
@@ -336,7 +336,7 @@ public class UPSWIPE : LINELINKGESTURE {
 [System.Serializable]
 public class DOWNSWIPE : LINELINKGESTURE {
 	public DOWNSWIPE() {
-		m_ID = 2009;
+		m_ID = (int)GESTUREDETECTORID.GESTURE_SWIPEDOWN;
 		m_LinkStages = new List<LINKDIRECTION>();
 		m_LinkStages.Add(LINKDIRECTION.SOUTH);
 	}
@@ -348,7 +348,7 @@ public class DOWNSWIPE : LINELINKGESTURE {
 [System.Serializable]
 public class UGESTURE : LINELINKGESTURE {
 	public UGESTURE() {
-		m_ID = 2005;
+		m_ID = (int)GESTUREDETECTORID.GESTURE_U;
 		m_LinkStages = new List<LINKDIRECTION>();
 		m_LinkStages.Add(LINKDIRECTION.SOUTH);
 		m_LinkStages.Add(LINKDIRECTION.EAST);
@@ -362,7 +362,7 @@ public class UGESTURE : LINELINKGESTURE {
 [System.Serializable]
 public class STARGESTURE : LINELINKGESTURE {
 	public STARGESTURE() {
-		m_ID = 2007;
+		m_ID = (int)GESTUREDETECTORID.GESTURE_STAR;
 		m_LinkStages = new List<LINKDIRECTION>();
 		m_LinkStages.Add(LINKDIRECTION.EAST);
 		m_LinkStages.Add(LINKDIRECTION.SOUTHWEST);

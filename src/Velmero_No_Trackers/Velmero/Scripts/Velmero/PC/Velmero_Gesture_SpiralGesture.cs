@@ -34,7 +34,7 @@ public class SPIRALGESTURE : GESTUREDETECTION {
 	
 	
 	public SPIRALGESTURE() {
-		m_ID = 2003;
+		m_ID = (int)GESTUREDETECTORID.GESTURE_SPIRAL;
 		AngleVec = Vector2.up;
 		RadiiSqrRingBuff = new float[37]; //36 plus one for the wrap around so we need one element that we dont get confused about
 		for(int i = 0; i < 37; i++) {

@@ -157,7 +157,7 @@ public class TIGER : MonoBehaviour
 			// Are we ready to go to the podium?
 			if (m_fHungerLevel <= 0.5f)
 			{
-				if ( AnimCtrl.GetCurrentSequence(0) == 1 ) // Quick switch from sitting to walking
+				if ( AnimCtrl.GetCurrentSequence(0) == (int)TIGERSEQUENCES.SIT_IDLE ) // Quick switch from sitting to walking
 				{
 					AnimCtrl.PlayNow_EmptyQueue( 0, 0.25f, (int)TIGERSEQUENCES.GETONPODIUM );
 				}
