@@ -828,21 +828,21 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 	public static void SetMultiplayerCumulativeScores() {
 		List<GAMERESULT> sortedList;
 		GetSortedProfileScores(out sortedList);
-		int score=0;
+		int place=0;
 		uint _numPlayers=(uint)(m_MultiplayerProfiles.Count);
 		uint award=0;
 		uint prev=0x7FFFFFFF;
 		foreach(GAMERESULT result in sortedList) {
 			if(result.TotalScore < prev ) {
 				if(result.TotalScore > 0) {
-					award = (uint)Mathf.Max((int)((long)_numPlayers - (long)score), 0);
+					award = (uint)Mathf.Max((int)((long)_numPlayers - (long)place), 0);
 				}else {
 					award = 0;
 				}
 			}
 			m_MultiplayerCumulativeResults[result.PlayerID] += award;
 			prev=result.TotalScore;
-			score++;
+			place++;
 		}
 	}
 	private static void SetMultiplayerMainProfileScore() {

@@ -38,7 +38,7 @@ public class GESTUREGUIDECONTROLLER : MonoBehaviour {
 	private static Queue<GESTUREGUIDE_INTERFACE> m_ToCompleteGestures = new Queue<GESTUREGUIDE_INTERFACE>();
 	private static List<Request> m_Requests = new List<Request>();
 
-	private static float m_fTimeSinceGesturesCompleted = 0;
+	private static float m_fTimeGesturesCompleted = 0;
 	private static bool m_bGesturesCompleted = false;
 
 	// Use this for initialization
@@ -76,7 +76,7 @@ public class GESTUREGUIDECONTROLLER : MonoBehaviour {
 			m_ToCompleteGestures.Dequeue().bCompleted = true;
 			if( m_ToCompleteGestures.Count == 0 )
 			{
-				m_fTimeSinceGesturesCompleted = Time.time;
+				m_fTimeGesturesCompleted = Time.time;
 				m_bGesturesCompleted = true;
 			}
 		}
@@ -122,7 +122,7 @@ public class GESTUREGUIDECONTROLLER : MonoBehaviour {
 		}
 		if( m_bGesturesCompleted && m_DisplayInterfaces.Count > 0 )
 		{
-			if( (Time.time - m_fTimeSinceGesturesCompleted) > 2 )
+			if( (Time.time - m_fTimeGesturesCompleted) > 2 )
 			{
 				ReleaseClear();
 			}

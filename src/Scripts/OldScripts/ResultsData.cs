@@ -20,12 +20,12 @@ public class PLATESPINNINGRESULT : GAMERESULT
 		steps = new RESULTSSTEP[1];
 		
 		float display = NumSecondsCombined;
-		string display2 = "Second";
-		if (display >= 60.0f) { display /= 60.0f; display2 = "Minute"; }
-		if (display >= 60.0f) { display /= 60.0f; display2 = "Hour"; }
+		string unit = "Second";
+		if (display >= 60.0f) { display /= 60.0f; unit = "Minute"; }
+		if (display >= 60.0f) { display /= 60.0f; unit = "Hour"; }
 		int d = Mathf.FloorToInt(display);
 		steps[0] = new RESULTSSTEP();
-		steps[0].ResultsText = d+" "+display2+(d==1 ? "" : "s")+" Combined Spin Time:";
+		steps[0].ResultsText = d+" "+unit+(d==1 ? "" : "s")+" Combined Spin Time:";
 		steps[0].TotalScore = TotalScore;
 		steps[0].ScoreCounter = 0;
 		steps[0].AtMax = false;

@@ -128,8 +128,8 @@ public class FLOATYBALLOON : MonoBehaviour
 			if (pfxDummy != null)
 			{
 				instantiationPosition = FRONTENDCONTROLLER.OverlayCamera.WorldToViewportPoint(pfxDummy.position);
-				GameObject Mr_BurstParticleEffect = Instantiate(m_BurstParticleEffect, FRONTENDCONTROLLER.OverlayCamera.ViewportToWorldPoint(instantiationPosition), Quaternion.identity) as GameObject;
-				Mr_BurstParticleEffect.transform.FindChild("Shadow").position = FRONTENDCONTROLLER.SceneCamera.ViewportToWorldPoint(instantiationPosition);
+				GameObject burstEffect = Instantiate(m_BurstParticleEffect, FRONTENDCONTROLLER.OverlayCamera.ViewportToWorldPoint(instantiationPosition), Quaternion.identity) as GameObject;
+				burstEffect.transform.FindChild("Shadow").position = FRONTENDCONTROLLER.SceneCamera.ViewportToWorldPoint(instantiationPosition);
 			}
 			
 			m_bDestroy = true;

@@ -151,14 +151,14 @@ public class KEYBOARD : MonoBehaviour {
 			m_CurrentHovers.Remove(ID);
 		}
 	}
-	private void OnKeySelect(KEY m_CurrentHover) {
-		switch(m_CurrentHover.m_SysCmd) {
+	private void OnKeySelect(KEY SelectedKey) {
+		switch(SelectedKey.m_SysCmd) {
 		case SYSKEY.SWITCH_KEY_NUMSYM:
-			if(m_CurrentHover.KeyTextMesh.text[0] == '1') SetState(3);
+			if(SelectedKey.KeyTextMesh.text[0] == '1') SetState(3);
 			else SetState(2);
 			break;
 		case SYSKEY.SWITCH_KEY_ALPHA:
-			if(m_CurrentHover.KeyTextMesh.text[0] == 'A') SetState(0);
+			if(SelectedKey.KeyTextMesh.text[0] == 'A') SetState(0);
 			else SetState(1, 1f);
 			break;
 		case SYSKEY.SPACE:
@@ -194,14 +194,14 @@ public class KEYBOARD : MonoBehaviour {
 			m_bUpperCase = !m_bUpperCase;
 			break;
 		case SYSKEY.NOT_SYS_KEY:
-			if(m_TextEntry.renderer.bounds.size.x < EntryBoundsWidth && m_CurrentHover.KeyTextMesh) {
+			if(m_TextEntry.renderer.bounds.size.x < EntryBoundsWidth && SelectedKey.KeyTextMesh) {
 				AUDIOPLAYER.PlayOneShotSound(AUDIOPLAYER.SOUNDTYPE.KB_KEY);
 				if(m_bNewEntry) {
 					m_bNewEntry = false;
 					m_TextEntry.text = string.Empty;
 				}
-				m_TextEntry.text += m_CurrentHover.KeyTextMesh.text;
-				if(m_CurrentHover.KeyTextMesh.text.ToUpper() != m_CurrentHover.KeyTextMesh.text.ToLower()) m_bUpperCase = false;
+				m_TextEntry.text += SelectedKey.KeyTextMesh.text;
+				if(SelectedKey.KeyTextMesh.text.ToUpper() != SelectedKey.KeyTextMesh.text.ToLower()) m_bUpperCase = false;
 			}
 			break;
 		}

@@ -368,11 +368,10 @@ public class JUGGLINGMANAGER_TUTORIAL : MonoBehaviour
 		float m = m_fDisplayAreaBorder * h;
 		float a = (h - m * 2.0f);
 		float b = (w - m * 3.0f) * 0.5f;
-		float c = m + m + b;
-		Rect renderarea = new Rect(m, m, b, a);
-		Rect rectrenderarea = new Rect(m + m + b, m, b, a);
+		Rect LeftArea = new Rect(m, m, b, a);
+		Rect RightArea = new Rect(m + m + b, m, b, a);
 		RANDOMTAPGENERATOR.SetMode(RANDOMTAPGENERATOR.POSITION_MODE.SIQUENTIAL);
-		RANDOMTAPGENERATOR.SetRenderAreas(new Rect[] { renderarea, rectrenderarea });
+		RANDOMTAPGENERATOR.SetRenderAreas(new Rect[] { LeftArea, RightArea });
 		RANDOMTAPGENERATOR.SetCallbacks(TapSuccess, TapFailed);
 		TOUCHVISUALISER.SetTrackersState(false, true, true);
 	}

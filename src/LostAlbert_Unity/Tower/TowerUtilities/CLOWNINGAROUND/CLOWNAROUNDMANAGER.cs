@@ -441,8 +441,8 @@ public class CLOWNAROUNDMANAGER : MonoBehaviour
         currPos -= m_StartPos;
         currPos.Normalize();
 
-        float fDeg = Mathf.Acos(Vector2.Dot(currPos, m_xAxis));
-        float scale = 1.0f - (fDeg * m_InvPI);
+        float fRad = Mathf.Acos(Vector2.Dot(currPos, m_xAxis));
+        float scale = 1.0f - (fRad * m_InvPI);
         scale = Mathf.Min(Mathf.Max(scale - 0.25f, 0.0f), 0.5f) * 2;
 
         m_CurrentPos.x = scale;
@@ -462,8 +462,8 @@ public class CLOWNAROUNDMANAGER : MonoBehaviour
 
             vmove /= mag;
 
-            float fDeg = Mathf.Acos(Vector2.Dot(vmove, m_xAxis));
-            float scale = 1.0f - (fDeg * m_InvPI);
+            float fRad = Mathf.Acos(Vector2.Dot(vmove, m_xAxis));
+            float scale = 1.0f - (fRad * m_InvPI);
             float py = Mathf.Clamp01(mag + 0.1f);
             scale = Mathf.Min(Mathf.Max(scale - 0.25f, 0.0f), 0.5f) * 2;
 

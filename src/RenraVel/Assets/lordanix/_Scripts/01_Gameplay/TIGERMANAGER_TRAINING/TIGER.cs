@@ -282,11 +282,11 @@ public class TIGER : MonoBehaviour
 						
 						if( cPopup != null)
 						{
-							SCOREPOPUP cPopupPut = cPopup.GetComponentInChildren<SCOREPOPUP>();
-							if (cPopupPut != null)
+							SCOREPOPUP cScorePopup = cPopup.GetComponentInChildren<SCOREPOPUP>();
+							if (cScorePopup != null)
 							{
-								cPopupPut.SetScore((uint)m_iTrickScore);
-								cPopupPut.SetOrigin( FRONTENDCONTROLLER.GUICamera.ScreenToWorldPoint( FRONTENDCONTROLLER.SceneCamera.WorldToScreenPoint(m_ScoreDummy.position)) );
+								cScorePopup.SetScore((uint)m_iTrickScore);
+								cScorePopup.SetOrigin( FRONTENDCONTROLLER.GUICamera.ScreenToWorldPoint( FRONTENDCONTROLLER.SceneCamera.WorldToScreenPoint(m_ScoreDummy.position)) );
 							}
 						}
 					}
