@@ -974,9 +974,7 @@ public class LADATABASE : LAEVENT_RECEIVER
 				var profData = kvp.Value;
 				if(profData != null)
 				{
-					var profName = profData.ProfileName;
-					
-					return profName;
+					return profData.ProfileName;
 				}
 			}
 		}

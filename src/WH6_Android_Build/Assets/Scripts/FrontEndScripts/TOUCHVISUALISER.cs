@@ -122,27 +122,27 @@ public class TOUCHVISUALISER : MonoBehaviour
 	
 	public static bool DragStartDeligate( int fingerId, Vector2 position )
 	{
-		return AddTracker( fingerId, position, 1 );
+		return AddTracker( fingerId, position, (int)TOUCHINPUT.TouchType.TYPE_DRAG );
 	}
 	
 	public static bool DragUpdateDeligate( int fingerId, Vector2 position )
 	{
-		return UpdateTracker( fingerId, position, 1 );
+		return UpdateTracker( fingerId, position, (int)TOUCHINPUT.TouchType.TYPE_DRAG );
 	}
 	
 	public static void DragEndDeligate( int fingerId, Vector2 position )
 	{
-		RemoveTracker( fingerId, position, 1 );
+		RemoveTracker( fingerId, position, (int)TOUCHINPUT.TouchType.TYPE_DRAG );
 	}
 	
 	public static bool HoldStartDeligate( int fingerId, Vector2 position )
 	{
-		return AddTracker( fingerId, position, 2 );
+		return AddTracker( fingerId, position, (int)TOUCHINPUT.TouchType.TYPE_HOLD );
 	}
 	
 	public static void HoldEndDeligate( int fingerId, Vector2 position )
 	{
-		RemoveTracker( fingerId, position, 2 );
+		RemoveTracker( fingerId, position, (int)TOUCHINPUT.TouchType.TYPE_HOLD );
 	}
 	
 	public static void TapStartDeligate( Vector2 position )
@@ -193,7 +193,7 @@ public class TOUCHVISUALISER : MonoBehaviour
 	
 		if( m_PersistantVisualTrackers.ContainsKey(id) )
 		{
-			if( type == 2 )
+			if( type == (int)TOUCHINPUT.TouchType.TYPE_HOLD )
 			{
 				m_RemoveList.Enqueue( m_PersistantVisualTrackers[id] );
 			}
@@ -236,9 +236,9 @@ public class TOUCHVISUALISER : MonoBehaviour
 			return;
 		}
 		
-		m_PfxPrefabLookup.Add( 0, TapPFXPrefab );
-		m_PfxPrefabLookup.Add( 1, DragPFXPrefab );
-		m_PfxPrefabLookup.Add( 2, HoldPFXPrefab );
+		m_PfxPrefabLookup.Add( (int)TOUCHINPUT.TouchType.TYPE_TAP, TapPFXPrefab );
+		m_PfxPrefabLookup.Add( (int)TOUCHINPUT.TouchType.TYPE_DRAG, DragPFXPrefab );
+		m_PfxPrefabLookup.Add( (int)TOUCHINPUT.TouchType.TYPE_HOLD, HoldPFXPrefab );
 	}
 	
 	private void SetupCamPlane()
@@ -318,7 +318,7 @@ public class TOUCHVISUALISER : MonoBehaviour
 		while( m_TapVisualTrackers.Count > 0 )
 		{
 			Vector2 tapPos = m_TapVisualTrackers.Dequeue();
-			InstantiateParticleEffect(tapPos, 0);
+			InstantiateParticleEffect(tapPos, (int)TOUCHINPUT.TouchType.TYPE_TAP);
 		}
 	}
 	
