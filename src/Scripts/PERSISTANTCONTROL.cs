@@ -392,7 +392,6 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 	void Awake()
 	{
 		Time.timeScale=1.0f;
-		sInstance=this;
 		sm_PopupMessagePrefab=m_PopupMessagePrefab;
 		int nVal=System.Environment.ProcessorCount;
 		switch(nVal)
@@ -421,6 +420,7 @@ public class PERSISTANTCONTROL : MonoBehaviour {
 			Destroy(gameObject);
 			return;
 		}
+		sInstance=this;
         m_GameSetups = new GAMESETUP[(int)GAMETYPE.GAME_NUMGAMES];
         for( int i = 0; i < (int)GAMETYPE.GAME_NUMGAMES; ++i ) {
             m_GameSetups[i] = new GAMESETUP();

@@ -402,6 +402,7 @@ public class FrontEndTests : Stage
 		StartAt(FRONTENDCONTROLLER.MenuState.LEVELSELECT);
 		Levels();
 		FrontEnd();
+		new GameObject("PerContPref").AddComponent<PERSISTANTCONTROL>();
 		Frames(5);
 		Tap("cont_LevelCard01");
 		Assert.True(LOADINGSCREEN.IsLoading);
